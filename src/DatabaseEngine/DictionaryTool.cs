@@ -1,0 +1,37 @@
+using System;
+using System.IO;
+
+namespace Dorlania.CYTETEC.PrintCreator.Search.DatabaseEngine
+{
+    internal static class DictionaryTool
+    {
+        /// <summary>
+        /// Example: "C:\data\item.xml" gives "ITEM". Null or empty input comes back unchanged.
+        /// </summary>
+        public static string GetDictionaryKey(string str)
+        {
+            if (string.IsNullOrEmpty(str))
+            {
+                return str;
+            }
+            string path;
+
+            try
+            {
+                path = Path.GetFileNameWithoutExtension(str);
+            }
+            catch (Exception)
+            {
+                // A path the platform rejects yields null rather than an exception.
+                return null;
+            }
+
+            if (string.IsNullOrEmpty(path))
+            {
+                return path;
+            }
+
+            return path.ToUpper();
+        }
+    }
+}

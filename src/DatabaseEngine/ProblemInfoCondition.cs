@@ -1,0 +1,93 @@
+using System.Collections.Generic;
+using System.Linq;
+using System.Xml.Linq;
+
+namespace Dorlania.CYTETEC.PrintCreator.Search.DatabaseEngine
+{
+        /// <summary>
+        /// Matches free words against a problem's item and remark entries, checking each
+        /// sub-problem on its own when sub-problems exist.
+        /// </summary>
+        internal class ProblemInfoCondition : ISearchConditionEx
+    {
+        private ISearchCondition child;
+
+        public ProblemInfoCondition(XElement condition, ItemIDChanger itemIDChanger)
+        {
+            if (condition == null)
+                return;
+            // The word lives at freewords/information/freeword; any missing step leaves child
+            // null, and IsMatch then matches everything.
+            var xelement1 = condition.Element("freewords");
+            if (xelement1 == null)
+                return;
+            var xelement2 = xelement1.Element("information");
+            if (xelement2 == null)
+                return;
+            var xelement3 = xelement2.Element("freeword");
+            if (xelement3 == null)
+                return;
+            child = new ProblemInfoAndCondition(condition, itemIDChanger, TextSearchTool.SplitByWord(xelement3.Value));
+        }
+
+        public bool IsMatch(IEnumerable<XAttribute> attributes, IEnumerable<XElement> elements,
+            out bool[] smallProblemMatchInfo)
+        {
+            smallProblemMatchInfo = (bool[])null;
+            if (child == null)
+                return true;
+            var xelement1 = elements.FirstOrDefault(element => element.Name.ToString().Equals("items"));
+            // A problem without an items element never matches, even if it has remarks.
+            if (xelement1 == null)
+                return false;
+            var xelement2 =
+                elements.FirstOrDefault(element => element.Name.ToString().Equals("remarks"));
+            // Union drops duplicate elements, so an element in both lists is checked once.
+            var conditions = xelement2 == null
+                ? xelement1.Elements()
+                : xelement1.Elements().Union(xelement2.Elements());
+            var xelement3 =
+                elements.FirstOrDefault(element => element.Name.ToString().Equals("smallproblems"));
+            // With no sub-problems the problem's own items and remarks decide the result.
+            return xelement3 == null
+                ? xelement1 == null || isMatchProblem(attributes, conditions)
+                : isMatchSmallProblems(attributes, xelement3.Elements(), out smallProblemMatchInfo, conditions);
+        }
+
+        public string SearchType => "normal";
+
+        private bool isMatchProblem(IEnumerable<XAttribute> attributes, IEnumerable<XElement> elements)
+        {
+            if (child == null)
+                return true;
+            return child.IsMatch(attributes, elements);
+        }
+
+        private bool isMatchSmallProblems(IEnumerable<XAttribute> attributes, IEnumerable<XElement> elements,
+            out bool[] smallProblemMatchInfo, IEnumerable<XElement> bigProblemConditions)
+        {
+            var source =
+                elements.Select(smallProblem => new
+                {
+                    smallProblem = smallProblem,
+                    items = smallProblem.Element("items")
+                }).Select(itemsInfo => new
+                {
+                    itemsInfo = itemsInfo,
+                    remarks = itemsInfo.smallProblem.Element("remarks")
+                }).Select(remarksInfo =>
+                    remarksInfo.remarks == null
+                        ? remarksInfo.itemsInfo.items.Elements()
+                        : remarksInfo.itemsInfo.items.Elements().Union(remarksInfo.remarks.Elements()));
+            // Each sub-problem is checked against its own items and remarks plus those of the
+            // parent problem, so parent-level entries count for every sub-problem.
+            var flagArray = source.Select(conditions => isMatchProblem(attributes,
+                    bigProblemConditions == null ? conditions : bigProblemConditions.Union(conditions)))
+                .ToArray();
+            smallProblemMatchInfo = flagArray;
+            // Any() is true whenever there is at least one sub-problem, whatever the per-item
+            // flags hold; which sub-problems matched is reported through smallProblemMatchInfo.
+            return flagArray.Any();
+        }
+    }
+}

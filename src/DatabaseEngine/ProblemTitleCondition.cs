@@ -1,0 +1,68 @@
+using System.Collections.Generic;
+using System.Linq;
+using System.Xml.Linq;
+
+namespace Dorlania.CYTETEC.PrintCreator.Search.DatabaseEngine
+{
+        /// <summary>
+        /// Matches free words against the title of a problem and the titles of its sub-problems.
+        /// </summary>
+        internal class ProblemTitleCondition : ISearchConditionEx
+    {
+        private ISearchCondition child;
+
+        public ProblemTitleCondition(XElement condition)
+        {
+            if (condition == null)
+                return;
+            // The whole element text is split into words that the child requires together.
+            child = new TextAndCondition(TextSearchTool.SplitByWord(condition.Value));
+        }
+
+        public bool IsMatch(IEnumerable<XAttribute> attributes, IEnumerable<XElement> elements,
+            out bool[] smallProblemMatchInfo)
+        {
+            smallProblemMatchInfo = (bool[])null;
+            if (child == null)
+                return true;
+            var xelement1 = elements.FirstOrDefault(element => element.Name.ToString().Equals("title"));
+            var xelement2 = elements.FirstOrDefault(element => element.Name.ToString().Equals("smallproblems"));
+            var flag = isMatchProblem(xelement1);
+            // The problem matches when its own title matches or the sub-problem check reports
+            // true; smallProblemMatchInfo stays null when there are no sub-problems.
+            if (xelement2 != null)
+                flag |= isMatchSmallProblems(xelement2.Elements(), out smallProblemMatchInfo);
+            return flag;
+        }
+
+        public string SearchType => "normal";
+
+        private bool isMatchProblem(XElement problemTitle)
+        {
+            if (child == null)
+                return true;
+            // A problem or sub-problem without a title never matches.
+            if (problemTitle == null)
+                return false;
+            var xattrList = new List<XAttribute>();
+            xattrList.Add(new XAttribute("source", problemTitle.Value));
+            // The title is passed as a "source" attribute, the same form ProblemContentCondition
+            // uses for question text.
+            return child.IsMatch(xattrList, (IEnumerable<XElement>)null);
+        }
+
+        private bool isMatchSmallProblems(IEnumerable<XElement> elements, out bool[] smallProblemMatchInfo)
+        {
+            smallProblemMatchInfo = (bool[])null;
+            if (child == null)
+                return true;
+            var source =
+                elements.Select(smallProblem => smallProblem.Element("title"));
+            var flagArray = source.Select(problemTitle => isMatchProblem(problemTitle)).ToArray();
+            smallProblemMatchInfo = flagArray;
+            // Any() is true whenever at least one sub-problem exists, so any problem with
+            // sub-problems passes here; the per-sub-problem result is in smallProblemMatchInfo.
+            return flagArray.Any();
+        }
+    }
+}

@@ -1,0 +1,144 @@
+#region using
+
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Linq;
+using System.Threading;
+using System.Xml;
+using System.Xml.Linq;
+
+#endregion
+
+namespace Dorlania.CYTETEC.PrintCreator.Search.DatabaseEngine
+{
+    /// <summary>
+    /// Streams problem elements from each child of the data element, reporting progress through the
+    /// worker and stopping when cancellation is requested.
+    /// </summary>
+    internal class SearchDataSource : ISearchData
+    {
+        private BackgroundWorker worker;
+        private XElement data;
+        private int problemCount;
+
+        public SearchDataSource(XElement data, BackgroundWorker worker)
+        {
+            this.data = data;
+            this.worker = worker;
+        }
+
+        public int ProblemCount => this.problemCount;
+
+        /// <summary>
+        /// Needs to run before enumeration: progress percentages use this count, and with a count
+        /// of zero no progress is reported at all.
+        /// </summary>
+        public void SetProblemCount()
+        {
+            var num1 = 0;
+            if (this.data == null)
+            {
+                this.problemCount = 0;
+            }
+            else
+            {
+                foreach (var element in this.data.Elements())
+                {
+                    using (var dataSourceXmlReader = new SearchDataSourceXmlReader(element))
+                    {
+                        var reader = dataSourceXmlReader.Reader;
+                        if (reader != null)
+                        {
+                            reader.MoveToContent();
+                            while (reader.Read())
+                                if (reader.NodeType == XmlNodeType.Element && reader.Name.Equals("problem"))
+                                    if (XNode.ReadFrom(reader) is XElement xelement1 &&
+                                        SearchEngineTool.IsAvailableProblem(xelement1))
+                                        ++num1;
+                        }
+                    }
+                }
+
+                this.problemCount = num1;
+            }
+        }
+
+        /// <summary>
+        /// Elements are read one at a time from each source's reader, so a whole source is never
+        /// loaded at once.
+        /// </summary>
+        public IEnumerator<XElement> GetEnumerator()
+        {
+            var problemCount = 0;
+            var reportProcessInterval = SearchEngineTool.GetReportProcessInterval(this.problemCount);
+            var num1 = 0;
+            if (this.data == null)
+                yield break;
+            foreach (var element in this.data.Elements())
+                using (var dataSourceXmlReader = new SearchDataSourceXmlReader(element))
+                {
+                    var reader = dataSourceXmlReader.Reader;
+                    if (reader != null)
+                    {
+                        reader.MoveToContent();
+                        while (reader.Read())
+                        {
+                            // Cancellation is checked on every reader node, not just on problems,
+                            // so it takes effect within one node.
+                            if (this.worker != null && this.worker.CancellationPending)
+                                yield break;
+                            if (reader.NodeType == XmlNodeType.Element && reader.Name.Equals("problem"))
+                            {
+                                if (this.worker != null && this.problemCount > 0)
+                                {
+                                    var percentProgress =
+                                        Math.Min(100.0 * (double)++problemCount / (double)this.problemCount,
+                                            100.0);
+                                    // Progress is reported once every reportProcessInterval
+                                    // problems, not once per problem.
+                                    if (++num1 >= reportProcessInterval)
+                                    {
+                                        this.worker.ReportProgress((int)percentProgress, percentProgress);
+                                        num1 = 0;
+                                        // The short sleep yields the thread so progress reported
+                                        // from the worker can be handled.
+                                        Thread.Sleep(1);
+                                    }
+                                }
+
+                                // ReadFrom moves the reader past the element, so the next Read
+                                // continues after this problem.
+                                var problemNode = XNode.ReadFrom(reader) as XElement;
+                                var xattribute1 = element.Attribute("idxbasepath");
+                                if (xattribute1 != null)
+                                    problemNode.SetAttributeValue("idxbasepath", xattribute1.Value);
+                                // udb is always set from the current source; setting null removes
+                                // it, so no problem keeps a value from elsewhere.
+                                var xattribute2 = element.Attribute("udb");
+                                if (xattribute2 != null)
+                                    problemNode.SetAttributeValue("udb", xattribute2.Value);
+                                else
+                                    problemNode.SetAttributeValue("udb", null);
+                                yield return problemNode;
+                            }
+                        }
+                    }
+                }
+
+            if (this.worker != null && this.problemCount > 0)
+            {
+                // A final 100 percent report is sent after a full pass; a cancelled run returns
+                // earlier and never sends it.
+                this.worker.ReportProgress(100, 100.0);
+                Thread.Sleep(1);
+            }
+        }
+
+        IEnumerator IEnumerable.GetEnumerator()
+        {
+            return this.GetEnumerator();
+        }
+    }
+}

@@ -1,0 +1,83 @@
+using System.Xml.Linq;
+using Dorlania.CYTETEC.PrintCreator.Data;
+using System;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace Dorlania.CYTETEC.PrintCreator.Search.DatabaseEngine
+{
+    /// <summary>
+    /// Matches an item when any of its elements has an id in the chosen selector's subtree.
+    /// </summary>
+    class SelectorCondition : ISearchCondition
+    {
+        private Dictionary<string, string> children;
+
+        public SelectorCondition(XElement selector, XElement itemType)
+        {
+            if(selector == null)
+            {
+                return;
+            }
+
+            XElement selectorID = selector.Element("id");
+
+            if(selectorID == null)
+            {
+                return;
+            }
+
+            IEnumerable<string> idAttributes = null;
+
+            // Without an item type tree, only the selector's own id is accepted.
+            if(itemType == null)
+            {
+                idAttributes = new string[] { selectorID.Value };
+            }
+            else
+            {
+                // Finds the first node in the type tree whose id equals the selector id. The
+                // matching then covers that node and every id under it.
+                XElement test = itemType.Descendants()
+                .Select(item => new
+                {
+                    item = item,
+                    attr = item.Attribute("id")
+                })
+                .Where(c => c.attr != null && string.Equals(c.attr.Value, selectorID.Value))
+                .Select(c => c.item)
+                .FirstOrDefault();
+
+                if (test != null)
+                {
+                    idAttributes = test
+                    .DescendantsAndSelf()
+                    .Select(item => new
+                    {
+                        item = item,
+                        attr = item.Attribute("id")
+                    })
+                    .Where(c => c.attr != null)
+                    .Select(c => c.attr.Value);
+                }
+            }
+
+            // Ids serve as both keys and values; only key lookup is used.
+            children = idAttributes.ToDictionary(idAttr => idAttr);
+        }
+
+        public bool IsMatch(IEnumerable<XAttribute> attributes, IEnumerable<XElement> elements)
+        {
+            // A null selector or a selector without an id leaves the filter unset, so every item
+            // passes.
+            if(children == null)
+            {
+                return true;
+            }
+
+            IEnumerable<XAttribute> ids = elements.Select(element => element.Attribute("id"));
+
+            return ids.Any(idAttr => idAttr != null && children.ContainsKey(idAttr.Value));
+        }
+    }
+}
