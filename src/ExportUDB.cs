@@ -4,7 +4,6 @@ using System.Text;
 using System.Windows;
 using System.IO;
 using System.Windows.Forms;
-using Dorlania.CYTETEC.PrintCreator.BaseClass;
 using System.Xml.XPath;
 using ICSharpCode.SharpZipLib.Zip;
 
@@ -95,7 +94,7 @@ namespace Dorlania.CYTETEC.PrintCreator.Search
                     FastZip fastZip = new FastZip();
                     // Recursive zip of the whole user database folder; an existing file at
                     // savePath is overwritten.
-                    fastZip.CreateZip(savePath, udbDirectory.FullName, true, null, null);
+                    fastZip.CreateZip(savePath, udbDirectory.FullName, true, (string)null, (string)null);
                 }
                 return ExportResult.Success;
             }

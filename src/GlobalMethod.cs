@@ -11,7 +11,6 @@ using System.Windows.Media;
 using System.Xml;
 using System.Xml.Linq;
 using Microsoft.VisualBasic;
-using SearchLibrary;
 using Dorlania.CYTETEC.PrintCreator.Search.DatabaseEngine;
 
 namespace Dorlania.CYTETEC.PrintCreator.Search

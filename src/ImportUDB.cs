@@ -4,12 +4,9 @@ using System.Linq;
 using System.Text;
 using System.IO;
 using System.Windows;
-using Dorlania.CYTETEC.PrintCreator.BaseClass;
 using System.Xml.Linq;
 using System.Windows.Forms;
 using ICSharpCode.SharpZipLib.Zip;
-using Dorlania.CYTETEC.PrintCreator.Security;
-using Dorlania.CYTETEC.PrintCreator.CommonDialog;
 using Dorlania.CYTETEC.PrintCreator.Search.ProblemInfoXML;
 
 namespace Dorlania.CYTETEC.PrintCreator.Search

@@ -5,7 +5,6 @@ using System.Xml.Linq;
 
 namespace Dorlania.CYTETEC.PrintCreator.Search
 {
-    using ProblemInfoInterface;
 
     /// <summary>
     /// 検索情報を表す XML 文字列を作成します。

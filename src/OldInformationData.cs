@@ -2,17 +2,10 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Dorlania.CYTETEC.PrintCreator;
-using Dorlania.CYTETEC.GlobalMethod;
 using System.Xml.Linq;
-using Infragistics.Windows.OutlookBar;
 using System.Windows;
-using Infragistics.Windows.Editors;
 using System.Windows.Controls;
-using Dorlania.CYTETEC.ManageData;
-using Dorlania.CYTETEC.DataAccess;
-using Dorlania.CYTETEC.UserSetting;
 using Dorlania.CYTETEC.PrintCreator.Search.ProblemInfoXML;
-using Dorlania.CYTETEC.SearchAndJump;
 
 namespace Dorlania.CYTETEC.PrintCreator.Search
 {
@@ -176,7 +169,7 @@ namespace Dorlania.CYTETEC.PrintCreator.Search
             }
 
             // Assumes dataDocument has a root; only a null document is rejected.
-            var contentItemsElement = dataDocument.Root.GetItemsElement("content");
+            var contentItemsElement = GlobalMethod.GetItemsElement(dataDocument.Root, "content");
 
             #region DBのキー情報をIDに変換
 
@@ -252,7 +245,7 @@ namespace Dorlania.CYTETEC.PrintCreator.Search
                 }
 
                 //and orについて
-                XElement optionItems = oldInformationElement.GetItemsElement("option");
+                XElement optionItems = GlobalMethod.GetItemsElement(oldInformationElement, "option");
                 if (optionItems != null)
                 {
                     // searchType stays null when no KWD_ANDOR line was read, and setting a null
@@ -295,7 +288,7 @@ namespace Dorlania.CYTETEC.PrintCreator.Search
             registerString = contentProblemInformationSectionName;
             registerString += "\n";
 
-            XElement contentItemsElement = informationElement.GetItemsElement("content");
+            XElement contentItemsElement = GlobalMethod.GetItemsElement(informationElement, "content");
             if (contentItemsElement != null)
             {
                 var contentItemElements = from type in contentItemsElement.Elements("type")
@@ -573,10 +566,10 @@ namespace Dorlania.CYTETEC.PrintCreator.Search
                 return;
             }
 
-            XElement componentElement = dataDocument.Root.GetItemsElement("component");
-            XElement optionElement = dataDocument.Root.GetItemsElement("option");
-            XElement sourceElement = dataDocument.Root.GetItemsElement("source");
-            XElement targetElement = dataDocument.Root.GetItemsElement("target");
+            XElement componentElement = GlobalMethod.GetItemsElement(dataDocument.Root, "component");
+            XElement optionElement = GlobalMethod.GetItemsElement(dataDocument.Root, "option");
+            XElement sourceElement = GlobalMethod.GetItemsElement(dataDocument.Root, "source");
+            XElement targetElement = GlobalMethod.GetItemsElement(dataDocument.Root, "target");
 
             int conditionCount;
             // "KEY" plus one digit plus "=", so values start at index 5.

@@ -5,6 +5,7 @@ using System.Linq;
 using System.Xml.Linq;
 using System.Reflection;
 using System.IO;
+using DBCommon;
 
 namespace Dorlania.CYTETEC.PrintCreator.Search
 {
@@ -745,7 +746,7 @@ namespace Dorlania.CYTETEC.PrintCreator.Search
                 if (this.isEnabled != value)
                 {
                     this.isEnabled = value;
-                    this.OnPropertyChanged("IsEnable");
+                    this.OnPropertyChanged("IsEnabled");
                 }
             }
         }

@@ -106,7 +106,7 @@ namespace Dorlania.CYTETEC.PrintCreator.Search
             }
 
             problemInfo.ProblemFileType =
-                string.Equals((string)SourceElement.Attribute("udb"), "true") ? ProblemInfo.FileType.UDBFile : ProblemInfo.FileType.XdocFile;
+                string.Equals((string)SourceElement.Attribute("udb"), "true") ? ProblemInfo.FileType.UserDatabaseProblem : ProblemInfo.FileType.DatabaseProblem;
 
             problemInfo.ForSortConditions = new ObservableCollection<int>();
 

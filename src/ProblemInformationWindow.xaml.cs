@@ -1,6 +1,5 @@
 namespace Dorlania.CYTETEC.PrintCreator.Search
 {
-    using Dorlania.CYTETEC.PrintCreator.Common;
     using System;
     using System.Windows;
     using System.Windows.Controls;

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.IO;
 using System.Windows;
-using Dorlania.CYTETEC.PrintCreator.BaseClass;
 using System.Xml.Linq;
 using System.Windows.Interop;
 using ICSharpCode.SharpZipLib.Zip;

@@ -1,4 +1,3 @@
-using Infragistics.Controls.Interactions;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;

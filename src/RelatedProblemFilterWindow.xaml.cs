@@ -1,4 +1,3 @@
-using Infragistics.Windows.DataPresenter;
 using Dorlania.CYTETEC.PrintCreator.Search;
 using System;
 using System.Windows;

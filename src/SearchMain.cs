@@ -296,8 +296,8 @@ namespace Dorlania.CYTETEC.PrintCreator.Search
        
         public void ShowProblemInformationDialog(IntPtr hwndOwner, ProblemInfo selectedPloblem)
         {
-            // The information window is opened locked, and its result is not used.
-            var window = new ProblemInformationWindow(isLock: true);
+            // The information window is opened with its preview, and its result is not used.
+            var window = new ProblemInformationWindow(isVisiblePreview: true);
 
             window.CreateImage += window_CreateImage;
             window.SetProblem(InformationProblemCreator.CreateInformationProblem(selectedPloblem));

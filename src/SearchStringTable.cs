@@ -1,3 +1,5 @@
+using DBCommon;
+
 namespace Dorlania.CYTETEC.PrintCreator.Search
 {
     public class SearchStringTable : BaseViewModel

@@ -5,6 +5,7 @@ using System.Collections.ObjectModel;
 using System.Linq;
 using System.Xml.Linq;
 using Dorlania.CYTETEC.PrintCreator.Search.CustomizeSearchTarget;
+using DBCommon;
 
 #nullable enable
 

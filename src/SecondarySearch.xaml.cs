@@ -4,8 +4,10 @@ using System.Collections.ObjectModel;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
+using System.Windows.Data;
 using System.Xml.Linq;
 using Dorlania.CYTETEC.PrintCreator.Search.DatabaseEngine;
+using DBCommon;
 
 namespace Dorlania.CYTETEC.PrintCreator.Search
 {

@@ -5,15 +5,6 @@ using Dorlania.CYTETEC.PrintCreator.Search.DatabaseEngine;
 
 namespace Dorlania.CYTETEC.PrintCreator.Search
 {
-    interface IConditionSelectInfo
-    {
-        string IsTypeSelected(string className, string typeID);
-        string IsItemSelected(string className, string typeID, string itemID);
-        string IsSelecterSelected(string className, string typeID, string itemID);
-        string GetInputBoxValue(string className, string typeID, string itemID);
-        XElement GetFreewords();
-    }
-
     /// <summary>
     /// 何も無い条件を入れておく。
     /// </summary>

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Controls;
 using System.Xml.Linq;
-using Studyaid.PrintCreator;
 
 namespace Dorlania.CYTETEC.PrintCreator.Search
 {

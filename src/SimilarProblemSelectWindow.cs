@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using System.Windows;
 using System.Collections.ObjectModel;
-using Studyaid.PrintCreator;
 using Dorlania.CYTETEC.PrintCreator.Search.DatabaseEngine;
 
 namespace Dorlania.CYTETEC.PrintCreator.Search

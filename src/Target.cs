@@ -7,6 +7,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media.Imaging;
 using System.Xml.Linq;
+using DBCommon;
 
 namespace Dorlania.CYTETEC.PrintCreator.Search
 {

@@ -3,6 +3,7 @@ using System.IO;
 using System.Collections.ObjectModel;
 using System.Windows.Media.Imaging;
 using System.Xml.Linq;
+using DBCommon;
 
 namespace Dorlania.CYTETEC.PrintCreator.Search
 {

@@ -1,4 +1,3 @@
-using Infragistics.Windows.Controls;
 
 using Dorlania.CYTETEC.PrintCreator.Search.DatabaseEngine;
 using System;

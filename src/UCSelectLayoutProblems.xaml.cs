@@ -9,7 +9,6 @@ using System.Windows.Data;
 using System.Windows.Media;
 using System.Xml.Linq;
 using System.Windows.Interop;
-using Infragistics.Windows.DataPresenter;
 
 namespace Dorlania.CYTETEC.PrintCreator.Search
 {

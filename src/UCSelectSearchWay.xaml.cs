@@ -6,7 +6,6 @@ using System.Windows.Documents;
 using System.Windows.Media;
 using System.Windows.Threading;
 using System.Xml.Linq;
-using Dorlania.CYTETEC.Common.Shockwave;
 
 namespace Dorlania.CYTETEC.PrintCreator.Search
 {

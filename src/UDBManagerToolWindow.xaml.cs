@@ -1,4 +1,3 @@
-using Dorlania.CYTETEC.PrintCreator.Search.Forms;
 using System;
 using System.IO;
 using System.Windows;

@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
 using System.Xml.Linq;
+using DBCommon;
 
 namespace Dorlania.CYTETEC.PrintCreator.Search.CustomizeSearchTarget
 {

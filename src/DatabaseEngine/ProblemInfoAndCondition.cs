@@ -1,4 +1,3 @@
-using Dorlania.CYTETEC.PrintCreator.Data;
 using System.Collections.Generic;
 using System.Linq;
 using System.Xml.Linq;

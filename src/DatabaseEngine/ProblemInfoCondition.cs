@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Xml.Linq;
@@ -31,9 +32,8 @@ namespace Dorlania.CYTETEC.PrintCreator.Search.DatabaseEngine
         }
 
         public bool IsMatch(IEnumerable<XAttribute> attributes, IEnumerable<XElement> elements,
-            out bool[] smallProblemMatchInfo)
+            bool[] smallProblemMatchInfo)
         {
-            smallProblemMatchInfo = (bool[])null;
             if (child == null)
                 return true;
             var xelement1 = elements.FirstOrDefault(element => element.Name.ToString().Equals("items"));
@@ -51,7 +51,7 @@ namespace Dorlania.CYTETEC.PrintCreator.Search.DatabaseEngine
             // With no sub-problems the problem's own items and remarks decide the result.
             return xelement3 == null
                 ? xelement1 == null || isMatchProblem(attributes, conditions)
-                : isMatchSmallProblems(attributes, xelement3.Elements(), out smallProblemMatchInfo, conditions);
+                : isMatchSmallProblems(attributes, xelement3.Elements(), smallProblemMatchInfo, conditions);
         }
 
         public string SearchType => "normal";
@@ -64,7 +64,7 @@ namespace Dorlania.CYTETEC.PrintCreator.Search.DatabaseEngine
         }
 
         private bool isMatchSmallProblems(IEnumerable<XAttribute> attributes, IEnumerable<XElement> elements,
-            out bool[] smallProblemMatchInfo, IEnumerable<XElement> bigProblemConditions)
+            bool[] smallProblemMatchInfo, IEnumerable<XElement> bigProblemConditions)
         {
             var source =
                 elements.Select(smallProblem => new
@@ -84,10 +84,10 @@ namespace Dorlania.CYTETEC.PrintCreator.Search.DatabaseEngine
             var flagArray = source.Select(conditions => isMatchProblem(attributes,
                     bigProblemConditions == null ? conditions : bigProblemConditions.Union(conditions)))
                 .ToArray();
-            smallProblemMatchInfo = flagArray;
-            // Any() is true whenever there is at least one sub-problem, whatever the per-item
-            // flags hold; which sub-problems matched is reported through smallProblemMatchInfo.
-            return flagArray.Any();
+            // Which sub-problems matched is reported through the caller's smallProblemMatchInfo.
+            if (smallProblemMatchInfo != null)
+                Array.Copy(flagArray, smallProblemMatchInfo, Math.Min(flagArray.Length, smallProblemMatchInfo.Length));
+            return flagArray.Any(matched => matched);
         }
     }
 }

@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Xml.Linq;
@@ -20,18 +21,17 @@ namespace Dorlania.CYTETEC.PrintCreator.Search.DatabaseEngine
         }
 
         public bool IsMatch(IEnumerable<XAttribute> attributes, IEnumerable<XElement> elements,
-            out bool[] smallProblemMatchInfo)
+            bool[] smallProblemMatchInfo)
         {
-            smallProblemMatchInfo = (bool[])null;
             if (child == null)
                 return true;
             var xelement1 = elements.FirstOrDefault(element => element.Name.ToString().Equals("title"));
             var xelement2 = elements.FirstOrDefault(element => element.Name.ToString().Equals("smallproblems"));
             var flag = isMatchProblem(xelement1);
-            // The problem matches when its own title matches or the sub-problem check reports
-            // true; smallProblemMatchInfo stays null when there are no sub-problems.
+            // The problem matches when its own title or the title of one of its sub-problems
+            // matches; smallProblemMatchInfo is left alone when there are no sub-problems.
             if (xelement2 != null)
-                flag |= isMatchSmallProblems(xelement2.Elements(), out smallProblemMatchInfo);
+                flag |= isMatchSmallProblems(xelement2.Elements(), smallProblemMatchInfo);
             return flag;
         }
 
@@ -51,18 +51,17 @@ namespace Dorlania.CYTETEC.PrintCreator.Search.DatabaseEngine
             return child.IsMatch(xattrList, (IEnumerable<XElement>)null);
         }
 
-        private bool isMatchSmallProblems(IEnumerable<XElement> elements, out bool[] smallProblemMatchInfo)
+        private bool isMatchSmallProblems(IEnumerable<XElement> elements, bool[] smallProblemMatchInfo)
         {
-            smallProblemMatchInfo = (bool[])null;
             if (child == null)
                 return true;
             var source =
                 elements.Select(smallProblem => smallProblem.Element("title"));
             var flagArray = source.Select(problemTitle => isMatchProblem(problemTitle)).ToArray();
-            smallProblemMatchInfo = flagArray;
-            // Any() is true whenever at least one sub-problem exists, so any problem with
-            // sub-problems passes here; the per-sub-problem result is in smallProblemMatchInfo.
-            return flagArray.Any();
+            // The per-sub-problem result goes into the caller's smallProblemMatchInfo.
+            if (smallProblemMatchInfo != null)
+                Array.Copy(flagArray, smallProblemMatchInfo, Math.Min(flagArray.Length, smallProblemMatchInfo.Length));
+            return flagArray.Any(matched => matched);
         }
     }
 }

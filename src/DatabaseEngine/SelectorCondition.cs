@@ -1,5 +1,4 @@
 using System.Xml.Linq;
-using Dorlania.CYTETEC.PrintCreator.Data;
 using System;
 using System.Collections.Generic;
 using System.Linq;
