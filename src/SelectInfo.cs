@@ -70,7 +70,7 @@ namespace Dorlania.CYTETEC.PrintCreator.Search
         public string IsItemSelected(string className, string typeID, string itemID)
         {
             XElement item = SearchConditionXMLTool.GetItemElement(selectElement, changer, className, typeID, itemID);
-            if (item == null)
+            if (item == null || !string.Equals((string)item.Attribute("select"), "true"))
             {
                 return "false";
             }

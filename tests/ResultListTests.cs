@@ -1,0 +1,143 @@
+using System.Collections;
+using System.Collections.ObjectModel;
+using System.IO;
+using System.Linq;
+using System.Xml.Linq;
+using Dorlania.CYTETEC.PrintCreator.Search.DatabaseEngine;
+using Xunit;
+
+namespace Dorlania.CYTETEC.PrintCreator.Search.Tests
+{
+    /// <summary>
+    /// The result list (A3 step 5, A10) and the similar-problem search (B) on the sample target MATH\DB1.
+    /// </summary>
+    public class ResultListTests
+    {
+        private const string DB1 = @"MATH\DB1";
+
+        /// <summary>The conditions page's document (MainWindow.MoveSetConditionPage).</summary>
+        private static XDocument loadConditions()
+        {
+            XDocument doc = GlobalMethod.GetDocument(Path.Combine(GlobalMethod.CYTETECDataPath, DB1, "search_info.xml"));
+            GlobalMethod.InitDataSourceDocument(doc);
+            GlobalMethod.SetSearchTypeAndID(doc.Root, DB1);
+            return doc;
+        }
+
+        /// <summary>The engine over the target's problems, as MainWindow.StartSearch runs it.</summary>
+        private static XElement search(string directory, ISearchConditionEx condition)
+        {
+            var engine = new SearchEngineSync { Condition = condition, SearchDataFactory = new SearchDataSourceFactory(GlobalMethod.CreateSearchDataXML(directory)) };
+            return engine.Start();
+        }
+
+        /// <summary>MainWindow.CreateNormalSearchCondition without the window.</summary>
+        private static ISearchConditionEx normalCondition(XDocument doc)
+        {
+            return new NormalCondition(doc.Root, GlobalSearchDataTables.ChangerDictionary[(string)doc.Root.Attribute("id")], null, null);
+        }
+
+        /// <summary>MainWindow.StartSearch's factory and searchCompleted's GetProblems.</summary>
+        private static ObservableCollection<ProblemInfo> getProblems(XDocument doc, out CreateProblems createProblems)
+        {
+            ISearchConditionEx condition = normalCondition(doc);
+            createProblems = new CreateProblems
+            {
+                ProblemInfoCreator = new ProblemInfoDelayedFactory { OriginalConditionXmlData = doc.Root, ConditionXmlData = doc.Root, SearchMethod = condition.SearchType }
+            };
+            return createProblems.GetProblems(search(DB1, condition), doc.Root);
+        }
+
+        private static string fileNames(IEnumerable problems)
+        {
+            return string.Join(",", problems.Cast<ProblemInfo>().Select(problem => problem.FileName));
+        }
+
+        private static string fileNames(XElement result)
+        {
+            return string.Join(",", result.Elements("problem").Select(problem => (string)problem.Attribute("filepath")));
+        }
+
+        /// <summary>
+        /// The similar search window's choice of search type (radio buttons on the manager's conditions) and the target
+        /// it opens (SimilarProblemSelectWindow.startSimilarProblemSearch). The factories can't load under Mono (their
+        /// CreateSearchCondition names MainWindow, a Window), so each test hands the select info that the factory's
+        /// InitDataSourceDocument builds to Copier.CopySelection itself.
+        /// </summary>
+        private static XDocument prepareSimilarSearch(ProblemInfo problem, string searchType)
+        {
+            problem.SimilarSearchStatus = ProblemInfo.SimilarProblemSearchStatus.AddTarget;
+            var manager = new SimilarProblemSearchManager(problem);
+            Assert.True(manager.IsAvailable);
+            foreach (XElement type in manager.SearchCondition.Elements())
+            {
+                type.SetAttributeValue("select", type.Name == searchType ? "true" : "false");
+            }
+            Assert.Equal(searchType, manager.GetSearchType());
+            // The window opens GetTargetFromID(GetID()); SearchTargetData can't load under Mono (TargetGroup holds an image)
+            XDocument doc = loadConditions();
+            Assert.Equal((string)doc.Root.Attribute("id"), manager.GetID());
+            return doc;
+        }
+
+        [Fact]
+        public void SearchResultBecomesListRankedByComponent()
+        {
+            ObservableCollection<ProblemInfo> problems = getProblems(loadConditions(), out CreateProblems createProblems);
+
+            Assert.Equal("Q0001.SDW,Q0002.SDW,Q0003.SDW", fileNames(problems));
+            Assert.Equal(new[] { "二次方程式の解の公式", "連立方程式の文章題", "判別式と一次関数のグラフ" }, problems.Select(problem => problem.Title));
+            Assert.Equal(new[] { 0, 1, 2 }, problems.Select(problem => problem.SearchIndex));
+            Assert.All(problems, problem => Assert.Same(problems, problem.Siblings));
+            Assert.Equal(new[] { "問題種別" }, createProblems.ConditionCollection.Select(type => type.Name));
+            Assert.Equal(new[] { 1, 2, 2 }, problems.Select(problem => problem.ForSortConditions.Single()));
+            Assert.Equal(new[] { "基本問題", "応用問題", "応用問題" }, problems.Select(problem => problem.ProblemType));
+        }
+
+        [Theory]
+        [InlineData(0, 1, 0, "Q0001.SDW,Q0003.SDW,Q0002.SDW")]  // title, ascending (ordinal)
+        [InlineData(1, -1, 0, "Q0002.SDW,Q0003.SDW,Q0001.SDW")] // component 0, descending; ties keep the search order
+        public void SorterOrdersTheListAsTheViewWould(int type, int direction, int index, string expected)
+        {
+            var view = new ArrayList(getProblems(loadConditions(), out _));
+
+            view.Sort(new ProblemInfoSorter((ProblemInfoSorter.SortType)type, (ProblemInfoSorter.SortDirection)direction, index));
+
+            Assert.Equal(expected, fileNames(view));
+        }
+
+        [Fact]
+        public void SameThemeFindsProblemsOfTheSameContent()
+        {
+            ProblemInfo problem = getProblems(loadConditions(), out _)[0];
+
+            XDocument doc = Copier.CopySelection(prepareSimilarSearch(problem, "samethemenormal"), new SameThemeSelectInfo(problem.Informations[0].Element, null));
+
+            Assert.Equal("Q0001.SDW,Q0003.SDW", fileNames(search(DB1, normalCondition(doc))));
+        }
+
+        [Fact]
+        public void SameFileNameFindsOnlyThatFile()
+        {
+            ProblemInfo problem = getProblems(loadConditions(), out _)[0];
+
+            prepareSimilarSearch(problem, "relationsearch");
+
+            Assert.Equal("Q0001.SDW", fileNames(search(DB1, new FileNameCondition(problem.FileName))));
+        }
+
+        [Fact]
+        public void SameConditionRepeatsTheOriginalSearch()
+        {
+            XDocument original = loadConditions();
+            original.Root.Descendants("item").Single(item => (string)item.Attribute("id") == "2" && (string)item.Parent.Parent.Attribute("class") == "component")
+                .SetAttributeValue("select", "true");
+            ObservableCollection<ProblemInfo> problems = getProblems(original, out _);
+            Assert.Equal("Q0002.SDW,Q0003.SDW", fileNames(problems));
+
+            XDocument doc = Copier.CopySelection(prepareSimilarSearch(problems[0], "samecondition"), new SameConditionSelectInfo(problems[0].OriginalConditionXmlData));
+
+            Assert.Equal("Q0002.SDW,Q0003.SDW", fileNames(search(DB1, normalCondition(doc))));
+        }
+    }
+}
