@@ -13,39 +13,15 @@ namespace Dorlania.CYTETEC.PrintCreator.Search.Tests
     /// </summary>
     public class ResultListTests
     {
-        private const string DB1 = @"MATH\DB1";
-
-        /// <summary>The conditions page's document (MainWindow.MoveSetConditionPage).</summary>
-        private static XDocument loadConditions()
-        {
-            XDocument doc = GlobalMethod.GetDocument(Path.Combine(GlobalMethod.CYTETECDataPath, DB1, "search_info.xml"));
-            GlobalMethod.InitDataSourceDocument(doc);
-            GlobalMethod.SetSearchTypeAndID(doc.Root, DB1);
-            return doc;
-        }
-
-        /// <summary>The engine over the target's problems, as MainWindow.StartSearch runs it.</summary>
-        private static XElement search(string directory, ISearchConditionEx condition)
-        {
-            var engine = new SearchEngineSync { Condition = condition, SearchDataFactory = new SearchDataSourceFactory(GlobalMethod.CreateSearchDataXML(directory)) };
-            return engine.Start();
-        }
-
-        /// <summary>MainWindow.CreateNormalSearchCondition without the window.</summary>
-        private static ISearchConditionEx normalCondition(XDocument doc)
-        {
-            return new NormalCondition(doc.Root, GlobalSearchDataTables.ChangerDictionary[(string)doc.Root.Attribute("id")], null, null);
-        }
-
         /// <summary>MainWindow.StartSearch's factory and searchCompleted's GetProblems.</summary>
         private static ObservableCollection<ProblemInfo> getProblems(XDocument doc, out CreateProblems createProblems)
         {
-            ISearchConditionEx condition = normalCondition(doc);
+            ISearchConditionEx condition = SampleTarget.NormalCondition(doc.Root);
             createProblems = new CreateProblems
             {
                 ProblemInfoCreator = new ProblemInfoDelayedFactory { OriginalConditionXmlData = doc.Root, ConditionXmlData = doc.Root, SearchMethod = condition.SearchType }
             };
-            return createProblems.GetProblems(search(DB1, condition), doc.Root);
+            return createProblems.GetProblems(SampleTarget.Search(condition).Result, doc.Root);
         }
 
         private static string fileNames(IEnumerable problems)
@@ -75,7 +51,7 @@ namespace Dorlania.CYTETEC.PrintCreator.Search.Tests
             }
             Assert.Equal(searchType, manager.GetSearchType());
             // The window opens GetTargetFromID(GetID()); SearchTargetData can't load under Mono (TargetGroup holds an image)
-            XDocument doc = loadConditions();
+            XDocument doc = SampleTarget.LoadConditions();
             Assert.Equal((string)doc.Root.Attribute("id"), manager.GetID());
             return doc;
         }
@@ -83,7 +59,7 @@ namespace Dorlania.CYTETEC.PrintCreator.Search.Tests
         [Fact]
         public void SearchResultBecomesListRankedByComponent()
         {
-            ObservableCollection<ProblemInfo> problems = getProblems(loadConditions(), out CreateProblems createProblems);
+            ObservableCollection<ProblemInfo> problems = getProblems(SampleTarget.LoadConditions(), out CreateProblems createProblems);
 
             Assert.Equal("Q0001.SDW,Q0002.SDW,Q0003.SDW", fileNames(problems));
             Assert.Equal(new[] { "二次方程式の解の公式", "連立方程式の文章題", "判別式と一次関数のグラフ" }, problems.Select(problem => problem.Title));
@@ -99,7 +75,7 @@ namespace Dorlania.CYTETEC.PrintCreator.Search.Tests
         [InlineData(1, -1, 0, "Q0002.SDW,Q0003.SDW,Q0001.SDW")] // component 0, descending; ties keep the search order
         public void SorterOrdersTheListAsTheViewWould(int type, int direction, int index, string expected)
         {
-            var view = new ArrayList(getProblems(loadConditions(), out _));
+            var view = new ArrayList(getProblems(SampleTarget.LoadConditions(), out _));
 
             view.Sort(new ProblemInfoSorter((ProblemInfoSorter.SortType)type, (ProblemInfoSorter.SortDirection)direction, index));
 
@@ -109,27 +85,27 @@ namespace Dorlania.CYTETEC.PrintCreator.Search.Tests
         [Fact]
         public void SameThemeFindsProblemsOfTheSameContent()
         {
-            ProblemInfo problem = getProblems(loadConditions(), out _)[0];
+            ProblemInfo problem = getProblems(SampleTarget.LoadConditions(), out _)[0];
 
             XDocument doc = Copier.CopySelection(prepareSimilarSearch(problem, "samethemenormal"), new SameThemeSelectInfo(problem.Informations[0].Element, null));
 
-            Assert.Equal("Q0001.SDW,Q0003.SDW", fileNames(search(DB1, normalCondition(doc))));
+            Assert.Equal("Q0001.SDW,Q0003.SDW", fileNames(SampleTarget.Search(SampleTarget.NormalCondition(doc.Root)).Result));
         }
 
         [Fact]
         public void SameFileNameFindsOnlyThatFile()
         {
-            ProblemInfo problem = getProblems(loadConditions(), out _)[0];
+            ProblemInfo problem = getProblems(SampleTarget.LoadConditions(), out _)[0];
 
             prepareSimilarSearch(problem, "relationsearch");
 
-            Assert.Equal("Q0001.SDW", fileNames(search(DB1, new FileNameCondition(problem.FileName))));
+            Assert.Equal("Q0001.SDW", fileNames(SampleTarget.Search(new FileNameCondition(problem.FileName)).Result));
         }
 
         [Fact]
         public void SameConditionRepeatsTheOriginalSearch()
         {
-            XDocument original = loadConditions();
+            XDocument original = SampleTarget.LoadConditions();
             original.Root.Descendants("item").Single(item => (string)item.Attribute("id") == "2" && (string)item.Parent.Parent.Attribute("class") == "component")
                 .SetAttributeValue("select", "true");
             ObservableCollection<ProblemInfo> problems = getProblems(original, out _);
@@ -137,7 +113,7 @@ namespace Dorlania.CYTETEC.PrintCreator.Search.Tests
 
             XDocument doc = Copier.CopySelection(prepareSimilarSearch(problems[0], "samecondition"), new SameConditionSelectInfo(problems[0].OriginalConditionXmlData));
 
-            Assert.Equal("Q0002.SDW,Q0003.SDW", fileNames(search(DB1, normalCondition(doc))));
+            Assert.Equal("Q0002.SDW,Q0003.SDW", fileNames(SampleTarget.Search(SampleTarget.NormalCondition(doc.Root)).Result));
         }
     }
 }

@@ -10,22 +10,10 @@ using Xunit;
 namespace Dorlania.CYTETEC.PrintCreator.Search.Tests
 {
     /// <summary>
-    /// The search engine (A3–A5, A9, A11) on the sample target MATH\DB1, driven as MainWindow drives it. The engine is
-    /// SearchEngineSync (the paper search's engine; SearchEngineAsync runs the same scan behind a progress window).
+    /// The search engine (A3–A5, A9, A11) on the sample target MATH\DB1, driven as MainWindow drives it.
     /// </summary>
     public class SearchEngineTests
     {
-        private const string DB1 = @"MATH\DB1";
-
-        /// <summary>The conditions page's document (MainWindow.getSearchTargetDocument, MoveSetConditionPage).</summary>
-        private static XDocument loadConditions()
-        {
-            XDocument doc = GlobalMethod.GetDocument(Path.Combine(GlobalMethod.CYTETECDataPath, DB1, "search_info.xml"));
-            GlobalMethod.InitDataSourceDocument(doc);
-            GlobalMethod.SetSearchTypeAndID(doc.Root, DB1);
-            return doc;
-        }
-
         /// <summary>Checks the items of a class on the check tree.</summary>
         private static void select(XDocument doc, string className, params string[] ids)
         {
@@ -40,27 +28,6 @@ namespace Dorlania.CYTETEC.PrintCreator.Search.Tests
         {
             root.SetElementValue("freewords", null);
             root.Add(new XElement("freewords", new XElement(box, flags, new XElement("freeword", word))));
-        }
-
-        /// <summary>MainWindow.CreateNormalSearchCondition / CreateProblemNumberSearchCondition: the target's changer, if not circular.</summary>
-        private static ItemIDChanger changer(XElement root)
-        {
-            ItemIDChanger changer = GlobalSearchDataTables.ChangerDictionary[(string)root.Attribute("id")];
-            Assert.False(new ItemIDCircularChecker(changer).CheckIsCircular());
-            return changer;
-        }
-
-        private static ISearchConditionEx normalCondition(XElement root, EventHandler<CreateTextEventArgs> createText = null, ProblemReader reader = null)
-        {
-            return new NormalCondition(root, changer(root), createText, reader);
-        }
-
-        /// <summary>MainWindow.StartSearch: the engine over the target's search data.</summary>
-        private static SearchEngineSync search(ISearchConditionEx condition, ISearchDataFactory source = null)
-        {
-            var engine = new SearchEngineSync { Condition = condition, SearchDataFactory = source ?? new SearchDataSourceFactory(GlobalMethod.CreateSearchDataXML(DB1)) };
-            engine.Start();
-            return engine;
         }
 
         private static string names(XElement result)
@@ -79,11 +46,11 @@ namespace Dorlania.CYTETEC.PrintCreator.Search.Tests
         [InlineData("11", "2", "Q0003")]
         public void SearchByConditions(string content, string component, string expected)
         {
-            XDocument doc = loadConditions();
+            XDocument doc = SampleTarget.LoadConditions();
             select(doc, "content", content);
             select(doc, "component", component);
 
-            Assert.Equal(expected, names(search(normalCondition(doc.Root)).Result));
+            Assert.Equal(expected, names(SampleTarget.Search(SampleTarget.NormalCondition(doc.Root)).Result));
         }
 
         /// <summary>
@@ -96,7 +63,7 @@ namespace Dorlania.CYTETEC.PrintCreator.Search.Tests
         [InlineData("and", null, "")]
         public void AndOrOfConditions(string itemsSearchType, string typeSearchType, string expected)
         {
-            XDocument doc = loadConditions();
+            XDocument doc = SampleTarget.LoadConditions();
             XElement content = GlobalMethod.GetItemsElement(doc.Root, "content");
             content.SetAttributeValue("searchtype", itemsSearchType);
             content.Element("type").SetAttributeValue("searchtype", typeSearchType);
@@ -104,7 +71,7 @@ namespace Dorlania.CYTETEC.PrintCreator.Search.Tests
                 new XElement("item", new XAttribute("id", "1"), new XAttribute("name", "易"), new XAttribute("select", "true"))));
             select(doc, "content", "11", "21");
 
-            Assert.Equal(expected, names(search(normalCondition(doc.Root)).Result));
+            Assert.Equal(expected, names(SampleTarget.Search(SampleTarget.NormalCondition(doc.Root)).Result));
         }
 
         /// <summary>
@@ -119,23 +86,23 @@ namespace Dorlania.CYTETEC.PrintCreator.Search.Tests
         [InlineData("title", "解の公式 OR グラフ", "Q0001,Q0003")]
         public void SearchByFreeWord(string box, string word, string expected)
         {
-            XDocument doc = loadConditions();
+            XDocument doc = SampleTarget.LoadConditions();
             setFreeword(doc.Root, box, word);
 
-            Assert.Equal(expected, names(search(normalCondition(doc.Root)).Result));
+            Assert.Equal(expected, names(SampleTarget.Search(SampleTarget.NormalCondition(doc.Root)).Result));
         }
 
         /// <summary>A problem-text word is looked for in the text the host makes of each extracted problem file.</summary>
         [Fact]
         public void SearchByProblemText()
         {
-            XDocument doc = loadConditions();
+            XDocument doc = SampleTarget.LoadConditions();
             setFreeword(doc.Root, "problem", "x^2", new XAttribute("isquestion", "true"), new XAttribute("isexplanation", "false"));
             EventHandler<CreateTextEventArgs> host = (sender, e) => e.QuestionText = File.ReadAllText(e.QuestionDataPath, Encoding.GetEncoding("shift_jis"));
 
             using (var reader = new ProblemReader())
             {
-                Assert.Equal("Q0001,Q0003", names(search(normalCondition(doc.Root, host, reader)).Result));
+                Assert.Equal("Q0001,Q0003", names(SampleTarget.Search(SampleTarget.NormalCondition(doc.Root, host, reader)).Result));
             }
         }
 
@@ -149,7 +116,7 @@ namespace Dorlania.CYTETEC.PrintCreator.Search.Tests
         [InlineData("", "10", "")]
         public void SearchByNumber(string number, string selector, string expected)
         {
-            XDocument doc = loadConditions();
+            XDocument doc = SampleTarget.LoadConditions();
             XElement numberInformation = doc.Root.Element("numberinformation");
             foreach (XElement element in numberInformation.Descendants("selector"))
             {
@@ -157,16 +124,16 @@ namespace Dorlania.CYTETEC.PrintCreator.Search.Tests
             }
             numberInformation.Descendants("inputbox").Single().SetElementValue("numbervalue", number);
 
-            Assert.Equal(expected, names(search(new ProblemNumberCondition(doc.Root, changer(doc.Root))).Result));
+            Assert.Equal(expected, names(SampleTarget.Search(new ProblemNumberCondition(doc.Root, SampleTarget.Changer(doc.Root))).Result));
         }
 
         /// <summary>MainWindow.startFilterSearch: the filter's free words search the last result only, without its checks.</summary>
         [Fact]
         public void NarrowResultByFreeWord()
         {
-            XDocument doc = loadConditions();
+            XDocument doc = SampleTarget.LoadConditions();
             select(doc, "content", "11");
-            XElement result = search(normalCondition(doc.Root)).Result;
+            XElement result = SampleTarget.Search(SampleTarget.NormalCondition(doc.Root)).Result;
 
             var filterDoc = new XDocument(doc);
             foreach (XElement element in filterDoc.Root.Descendants())
@@ -175,7 +142,7 @@ namespace Dorlania.CYTETEC.PrintCreator.Search.Tests
             }
             setFreeword(filterDoc.Root, "title", "方程式");
 
-            Assert.Equal("Q0001", names(search(normalCondition(filterDoc.Root), new SearchDataXMLFactory(result)).Result));
+            Assert.Equal("Q0001", names(SampleTarget.Search(SampleTarget.NormalCondition(filterDoc.Root), new SearchDataXMLFactory(result)).Result));
         }
 
         /// <summary>
@@ -187,11 +154,11 @@ namespace Dorlania.CYTETEC.PrintCreator.Search.Tests
         {
             File.Delete(Path.Combine(GlobalMethod.CYTETECAppPath, "filter.xml"));
             GlobalSearchInit.RelationFilterElement = null;
-            XDocument doc = loadConditions();
+            XDocument doc = SampleTarget.LoadConditions();
             select(doc, "content", "11");
-            Assert.True(search(normalCondition(doc.Root)).ExistsRelatedProblem);
+            Assert.True(SampleTarget.Search(SampleTarget.NormalCondition(doc.Root)).ExistsRelatedProblem);
 
-            var engine = new RelationSearchEngine { Filter = GlobalSearchInit.RelationFilterElement[GlobalMethod.GetSubjectString(DB1)] };
+            var engine = new RelationSearchEngine { Filter = GlobalSearchInit.RelationFilterElement[GlobalMethod.GetSubjectString(SampleTarget.DB1)] };
             Assert.Equal(new[] { "Q0003.SDW 類題" }, engine.Search("Q0001.SDW").Select(problem => problem.FileName + " " + problem.RelatedType));
             Assert.Empty(engine.Search("Q0002.SDW"));
 
@@ -205,16 +172,16 @@ namespace Dorlania.CYTETEC.PrintCreator.Search.Tests
         [Fact]
         public void ChangedItemIDIsSearchedAsItsReplacement()
         {
-            string path = Path.Combine(GlobalMethod.CYTETECDataPath, DB1, "itemid_change.xml");
+            string path = Path.Combine(GlobalMethod.CYTETECDataPath, SampleTarget.DB1, "itemid_change.xml");
             File.WriteAllText(path, "<changes><item class=\"content\" type=\"1\" id=\"12\"><id>11</id></item></changes>");
             try
             {
-                XDocument doc = loadConditions();
+                XDocument doc = SampleTarget.LoadConditions();
                 select(doc, "content", "11");
                 ItemIDChanger changer = new ItemIDChangerDictionary()[(string)doc.Root.Attribute("id")];
                 Assert.False(new ItemIDCircularChecker(changer).CheckIsCircular());
 
-                Assert.Equal("Q0001,Q0002,Q0003", names(search(new NormalCondition(doc.Root, changer, null, null)).Result));
+                Assert.Equal("Q0001,Q0002,Q0003", names(SampleTarget.Search(new NormalCondition(doc.Root, changer, null, null)).Result));
             }
             finally
             {

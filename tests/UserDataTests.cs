@@ -18,8 +18,6 @@ namespace Dorlania.CYTETEC.PrintCreator.Search.Tests
     /// </summary>
     public class UserDataTests
     {
-        private const string DB1 = @"MATH\DB1";
-
         private static void delete(string path)
         {
             if (Directory.Exists(path))
@@ -30,12 +28,6 @@ namespace Dorlania.CYTETEC.PrintCreator.Search.Tests
             {
                 File.Delete(path);
             }
-        }
-
-        private static XElement search(XElement searchData, XDocument doc)
-        {
-            var condition = new NormalCondition(doc.Root, GlobalSearchDataTables.ChangerDictionary[(string)doc.Root.Attribute("id")], null, null);
-            return new SearchEngineSync { Condition = condition, SearchDataFactory = new SearchDataSourceFactory(searchData) }.Start();
         }
 
         [Fact]
@@ -56,14 +48,12 @@ namespace Dorlania.CYTETEC.PrintCreator.Search.Tests
                 XDocument.Parse(@"<problems fileversion='1' id='DB1' name='サンプル問題集'><problem author='山田' idxpath='MATH\DB1' filepath='0\U0000042.SDW'>
                     <title>自作問題</title><items><item class='content' type='1' id='12'/></items></problem></problems>").Save(Path.Combine(udb, "problem_info.xml"));
 
-                XDocument doc = GlobalMethod.GetDocument(Path.Combine(GlobalMethod.CYTETECDataPath, DB1, "search_info.xml"));
-                GlobalMethod.InitDataSourceDocument(doc);
-                GlobalMethod.SetSearchTypeAndID(doc.Root, DB1);
+                XDocument doc = SampleTarget.LoadConditions();
                 // The main search lists it after the database's own problems; the UDB editor's search finds only it.
                 var problems = new CreateProblems { ProblemInfoCreator = new ProblemInfoDelayedFactory { OriginalConditionXmlData = doc.Root, ConditionXmlData = doc.Root } }
-                    .GetProblems(search(GlobalMethod.CreateSearchDataXML(DB1), doc), doc.Root);
+                    .GetProblems(SampleTarget.Search(SampleTarget.NormalCondition(doc.Root)).Result, doc.Root);
                 Assert.Equal(@"Q0001.SDW,Q0002.SDW,Q0003.SDW,0\U0000042.SDW", string.Join(",", problems.Select(problem => problem.FileName)));
-                Assert.Equal(@"0\U0000042.SDW", (string)search(GlobalMethod.CreateUDBSearchDataXML(DB1), doc).Elements("problem").Single().Attribute("filepath"));
+                Assert.Equal(@"0\U0000042.SDW", (string)SampleTarget.Search(SampleTarget.NormalCondition(doc.Root), new SearchDataSourceFactory(GlobalMethod.CreateUDBSearchDataXML(SampleTarget.DB1))).Result.Elements("problem").Single().Attribute("filepath"));
 
                 ProblemInfo registered = problems.Last();
                 Assert.Equal((ProblemInfo.FileType.UserDatabaseProblem, "自作問題", "山田"), (registered.ProblemFileType, registered.Title, registered.Author));
