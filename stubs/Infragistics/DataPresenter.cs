@@ -435,7 +435,7 @@ namespace Infragistics.Windows.DataPresenter.Events
     /// <summary>
     /// フィールドレイアウト決定のイベントの引数
     /// </summary>
-    public class AssigningFieldLayoutToItemEventArgs : RoutedEventArgs
+    public class AssigningFieldLayoutToItemEventArgs : EventArgs
     {
         public AssigningFieldLayoutToItemEventArgs(FieldLayout fieldLayout)
         {
@@ -444,5 +444,8 @@ namespace Infragistics.Windows.DataPresenter.Events
 
         /// <summary>使うフィールドレイアウト</summary>
         public FieldLayout FieldLayout { get; set; }
+
+        /// <summary>処理済みか (ルーティングしないイベントなので RoutedEventArgs.Handled は使えない)</summary>
+        public bool Handled { get; set; }
     }
 }
