@@ -33,6 +33,12 @@ namespace Dorlania.CYTETEC.PrintCreator.Search
                     {
                         item.SetAttributeValue("select", info.IsItemSelected(className, typeID, (string)item.Attribute("id")));
                     }
+                    // 子項目を持つ項目 (グループ) は子項目の状態にする (SearchItem と同じ。一部だけ選択なら "null")
+                    foreach (XElement group in type.Descendants("item").Where(item => item.Elements("item").Any()).Reverse())
+                    {
+                        var states = group.Elements("item").Select(item => (string)item.Attribute("select") ?? "false");
+                        group.SetAttributeValue("select", states.All(state => state == "true") ? "true" : states.All(state => state == "false") ? "false" : "null");
+                    }
                     // 項目がひとつも選択されていないタイプは「選択なし」にする (ItemType.ChangeIsCheckedValue と同じ)
                     bool hasSelectedItem = type.Descendants("item").Any(item => (string)item.Attribute("select") == "true");
                     type.SetAttributeValue("noselect", hasSelectedItem ? "false" : "true");

@@ -13,9 +13,9 @@ namespace Dorlania.CYTETEC.PrintCreator.Search
             if (observableCollection != null)
             {
                 // Keeps items whose IsChecked is true or null, so only an explicit false is
-                // filtered out; the query is lazy and rereads the collection each time it is
-                // enumerated.
-                var result = observableCollection.Where(item => item.IsChecked != false);
+                // filtered out; the view refilters whenever an item's IsChecked changes.
+                var result = new ListCollectionView(observableCollection) { Filter = item => ((SearchItem)item).IsChecked != false, IsLiveFiltering = true };
+                result.LiveFilteringProperties.Add("IsChecked");
 
                 return result;
             }

@@ -50,8 +50,8 @@ namespace Dorlania.CYTETEC.PrintCreator.Search
 
         private void buttonAllSelect_Click(object sender, RoutedEventArgs e)
         {
-            // Both buttons act on all descendant series, including nested ones, while the list
-            // shows only direct child series.
+            // Both buttons act on all descendant series, the ones the list shows under their
+            // categories.
             if (this.DataContext != null && this.DataContext is XElement)
             {
                 foreach(XElement xel in (this.DataContext as XElement).Descendants("series"))

@@ -64,6 +64,9 @@ namespace Dorlania.CYTETEC.PrintCreator.Search
                     {
                         foreach (SearchItem child in children)
                             child.parent = this;
+                        //グループ項目の状態は子項目から決める (すべてチェック:true、なし:false、一部:null)
+                        if (children.Count > 0)
+                            setIsChecked(getStateOfChildren(), false);
                     }
                     OnPropertyChanged("Children");
                 }
@@ -173,6 +176,15 @@ namespace Dorlania.CYTETEC.PrintCreator.Search
         }
 
         /// <summary>
+        /// 子項目の状態 (すべてチェック:true、すべて未チェック:false、それ以外:null)
+        /// </summary>
+        private bool? getStateOfChildren()
+        {
+            return children.All(child => child.isChecked == true) ? true
+                 : children.All(child => child.isChecked == false) ? (bool?)false : null;
+        }
+
+        /// <summary>
         /// チェック状態を設定する
         /// </summary>
         /// <param name="value">チェック状態</param>
@@ -202,9 +214,7 @@ namespace Dorlania.CYTETEC.PrintCreator.Search
                 //親項目はすべての子項目が同じ状態ならその状態、それ以外は中間状態
                 if (parent != null)
                 {
-                    bool? state = parent.children.All(child => child.isChecked == true) ? true
-                                : parent.children.All(child => child.isChecked == false) ? (bool?)false : null;
-                    parent.setIsChecked(state, true);
+                    parent.setIsChecked(parent.getStateOfChildren(), true);
                 }
                 if (ParentType != null)
                 {

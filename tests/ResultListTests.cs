@@ -93,6 +93,20 @@ namespace Dorlania.CYTETEC.PrintCreator.Search.Tests
         }
 
         [Fact]
+        public void CopiedThemeShowsAPartlySelectedGroupAsMixed()
+        {
+            ProblemInfo problem = getProblems(SampleTarget.LoadConditions(), out _)[0];
+
+            // Q0001 is 二次方程式 (11) of the group 方程式 (10), which also holds 連立方程式 (12)
+            XDocument doc = Copier.CopySelection(SampleTarget.LoadConditions(), new SameThemeSelectInfo(problem.Informations[0].Element, null));
+
+            Assert.Equal(new[] { "null", "false" }, doc.Root.Element("items").Element("type").Elements("item").Select(group => (string)group.Attribute("select")));
+            SearchItem wrapper = ItemTypeCollection.CreateItemTypeCollection(doc.Root, ItemTypeCollection.ItemsClassName.content).Types.Single().Children.Single();
+            Assert.Null(wrapper.IsChecked);
+            Assert.Equal(new bool?[] { null, false }, wrapper.Children.Select(group => group.IsChecked));
+        }
+
+        [Fact]
         public void SameFileNameFindsOnlyThatFile()
         {
             ProblemInfo problem = getProblems(SampleTarget.LoadConditions(), out _)[0];

@@ -168,7 +168,7 @@ namespace Infragistics.Windows.DataPresenter
 
             var columns = ((GridView)View).Columns;
             columns.Clear();
-            columns.Add(new GridViewColumn { Header = new HeaderPrefixArea() });
+            columns.Add(new GridViewColumn { Header = new HeaderPrefixArea(), CellTemplate = new DataTemplate() });
             foreach (var field in fields)
             {
                 var cell = new FrameworkElementFactory(typeof(CellValuePresenter));
