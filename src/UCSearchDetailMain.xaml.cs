@@ -92,6 +92,9 @@ namespace Dorlania.CYTETEC.PrintCreator.Search
                 this.tabItemExComponents.DataContext = componentTypeData;
                 var optionTypeData = ItemTypeCollection.CreateItemTypeCollection(datasourceDocument.Root, ItemTypeCollection.ItemsClassName.option);
                 this.tabItemExOptions.DataContext = optionTypeData;
+                //保存された検索許容モードを表示する（true = and = 許容する、false = or = 許容しない）
+                this.radioButtonSerchModeTrue.IsChecked = optionTypeData.SearchType;
+                this.radioButtonSerchModeFalse.IsChecked = !optionTypeData.SearchType;
                 var targetTypeData = ItemTypeCollection.CreateItemTypeCollection(datasourceDocument.Root, ItemTypeCollection.ItemsClassName.target);
                 this.tabItemExTargets.DataContext = targetTypeData;
                 // The free-word control receives the same document, so all six tabs work from one
