@@ -57,9 +57,9 @@ namespace Dorlania.CYTETEC.PrintCreator.Search.DatabaseEngine
                         continue;
                 }
                 
-                //and or 条件ではない
-                andConditions = 
-                    (from subCondition in @group
+                //and or 条件ではない（searchtype の異なるグループの ID もすべて必須）
+                andConditions = (andConditions ?? Enumerable.Empty<string>()).Concat(
+                    from subCondition in @group
                      from subCondition2 in subCondition.DescendantsAndSelf()
                      select new { subCondition, subCondition2 } into c
                      select new { c, attr = c.subCondition2.Attribute("select") } into c

@@ -17,7 +17,7 @@ namespace Dorlania.CYTETEC.PrintCreator.Search.DatabaseEngine {
 
         public DigitValueCondition(string number) {
             // With no parseable range both bounds stay -1, so only numbers ≤ -1 could match, and
-            // getNumberValue never returns those.
+            // getNumberValue never returns those (nor any number while the regex is unset).
             if (string.IsNullOrEmpty(number) || number.Equals("-")) {
                 return;
             }
@@ -84,8 +84,8 @@ namespace Dorlania.CYTETEC.PrintCreator.Search.DatabaseEngine {
         }
 
         private int getNumberValue(string numberStr) {
-            Match m = this.regexForSearch.Match(numberStr);
-            if (!m.Success) {
+            Match m = this.regexForSearch?.Match(numberStr);
+            if (m == null || !m.Success) {
                 return -1;
             }
             int number;

@@ -15,7 +15,7 @@ namespace Dorlania.CYTETEC.PrintCreator.Search.DatabaseEngine
             this.fileName = DictionaryTool.GetDictionaryKey(fileName);
         }
 
-        public bool IsMatch(IEnumerable<XAttribute> attributes, IEnumerable<XElement> elements, bool[] smallProblemMatchInfo)
+        public bool IsMatch(IEnumerable<XAttribute> attributes, IEnumerable<XElement> elements, out bool[] smallProblemMatchInfo)
         {
             smallProblemMatchInfo = null;
             // An empty search name never matches; it does not act as a wildcard.

@@ -12,12 +12,12 @@ namespace Dorlania.CYTETEC.PrintCreator.Search.DatabaseEngine
 	}
 
 	/// <summary>
-	/// Extended condition. The array argument carries a match flag for each small problem,
-	/// alongside a search type.
+	/// Extended condition. The out array carries a match flag for each small problem (null when
+	/// the problem has none or the condition sets none), alongside a search type.
 	/// </summary>
 	public interface ISearchConditionEx
 	{
-		bool IsMatch(IEnumerable<XAttribute> attributes, IEnumerable<XElement> elements, bool[] smallProblemMatchInfo);
+		bool IsMatch(IEnumerable<XAttribute> attributes, IEnumerable<XElement> elements, out bool[] smallProblemMatchInfo);
 		string SearchType { get; }
 	}
 }

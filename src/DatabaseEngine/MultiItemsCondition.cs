@@ -25,7 +25,7 @@ namespace Dorlania.CYTETEC.PrintCreator.Search.DatabaseEngine
                                  Select(subCondition => new ItemsCondition(subCondition, itemIDChanger));
         }
 
-        public bool IsMatch(IEnumerable<XAttribute> attributes, IEnumerable<XElement> elements, bool[] smallProblemMatchInfo)
+        public bool IsMatch(IEnumerable<XAttribute> attributes, IEnumerable<XElement> elements, out bool[] smallProblemMatchInfo)
         {
             smallProblemMatchInfo = null;
             // With no children everything matches. Otherwise elements must be non-null, since it
@@ -43,7 +43,7 @@ namespace Dorlania.CYTETEC.PrintCreator.Search.DatabaseEngine
             else
             {
                 //大問小問
-                return isMatchSmallProblems(attributes, smallProblems.Elements(), smallProblemMatchInfo, problem);
+                return isMatchSmallProblems(attributes, smallProblems.Elements(), out smallProblemMatchInfo, problem);
             }
         }
 
@@ -76,17 +76,17 @@ namespace Dorlania.CYTETEC.PrintCreator.Search.DatabaseEngine
         /// <param name="elements"></param>
         /// <param name="smallProblemMatchInfo"></param>
         /// <returns></returns>
-        private bool isMatchSmallProblems(IEnumerable<XAttribute> attributes, IEnumerable<XElement> elements, bool[] smallProblemMatchInfo, XElement bigProblemConditions)
+        private bool isMatchSmallProblems(IEnumerable<XAttribute> attributes, IEnumerable<XElement> elements, out bool[] smallProblemMatchInfo, XElement bigProblemConditions)
         {
             //<items><ns0:item ...
-            var smallProblemItems = elements.Select(smallProblem => smallProblem.Element("items"));
+            var smallProblemItems = elements.Select(smallProblem => smallProblem.Elements("items"));
             //条件 OR用
-            var result = smallProblemItems.Elements().Select(conditions => isMatchProblem(attributes,
+            var result = smallProblemItems.Select(conditions => isMatchProblem(attributes,
                                                                             (bigProblemConditions == null) ?
                                                                              conditions.Elements() : bigProblemConditions.Elements().Union(conditions.Elements())));
 
-            // Holds one entry per sub-question item group, true where that group satisfied all
-            // conditions.
+            // Holds one entry per sub-question, true where its items (with the main problem's)
+            // satisfied all conditions.
             smallProblemMatchInfo = result.ToArray();
             // The problem matches when at least one sub-question matches, so this acts as an OR
             // across sub-questions.

@@ -71,7 +71,7 @@ namespace Dorlania.CYTETEC.PrintCreator.Search.DatabaseEngine
             }
         }
         
-        public bool IsMatch(IEnumerable<XAttribute> attributes, IEnumerable<XElement> elements, bool[] smallProblemMatchInfo)
+        public bool IsMatch(IEnumerable<XAttribute> attributes, IEnumerable<XElement> elements, out bool[] smallProblemMatchInfo)
         {
             smallProblemMatchInfo = null;
             bool result = true;
@@ -83,9 +83,9 @@ namespace Dorlania.CYTETEC.PrintCreator.Search.DatabaseEngine
                 foreach (var subCondition in children)
                 {
                     bool[] resultCheck = null;
-                    if (subCondition.IsMatch(attributes, elements, resultCheck))
+                    if (subCondition.IsMatch(attributes, elements, out resultCheck))
                     {
-                        updateSmallProblemInfo(smallProblemMatchInfo, resultCheck);
+                        updateSmallProblemInfo(ref smallProblemMatchInfo, resultCheck);
                     }
                     else
                     {
@@ -115,7 +115,7 @@ namespace Dorlania.CYTETEC.PrintCreator.Search.DatabaseEngine
         /// </summary>
         /// <param name="smallProblemMatchInfo"></param>
         /// <param name="addSmallProblemMatchInfo"></param>
-        private void updateSmallProblemInfo(bool[] smallProblemMatchInfo, bool[] addSmallProblemMatchInfo)
+        private void updateSmallProblemInfo(ref bool[] smallProblemMatchInfo, bool[] addSmallProblemMatchInfo)
         {
             if (smallProblemMatchInfo == null)
             {

@@ -61,13 +61,14 @@ namespace Dorlania.CYTETEC.PrintCreator.Search.DatabaseEngine
                     default:
                         // Any searchtype other than "and" or "or", including a missing one, is
                         // read as plain IDs. Only leaf nodes with select="true" and a non-empty id
-                        // are kept. Distinct is required because ToDictionary throws on duplicate
-                        // keys.
+                        // are kept, added to those of earlier such groups. Distinct is required
+                        // because ToDictionary throws on duplicate keys.
                         orConditions = subConditionAndValue.
                             SelectMany(subCondition => subCondition.DescendantsAndSelf(), (subCondition, subCondition2) => new { subCondition, subCondition2 }).
                             Select(c => new { c, attr = ((string)c.subCondition2.Attribute("id")) }).
                             Where(c => !string.IsNullOrEmpty(c.attr) && string.Equals((string)c.c.subCondition2.Attribute("select"), "true") && !c.c.subCondition2.HasElements).
                             Select(c => c.attr).
+                            Concat(orConditions?.Keys ?? Enumerable.Empty<string>()).
                             Distinct().
                             ToDictionary(subCondition2 => subCondition2);
                         break;

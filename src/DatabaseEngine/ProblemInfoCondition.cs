@@ -32,8 +32,9 @@ namespace Dorlania.CYTETEC.PrintCreator.Search.DatabaseEngine
         }
 
         public bool IsMatch(IEnumerable<XAttribute> attributes, IEnumerable<XElement> elements,
-            bool[] smallProblemMatchInfo)
+            out bool[] smallProblemMatchInfo)
         {
+            smallProblemMatchInfo = null;
             if (child == null)
                 return true;
             var xelement1 = elements.FirstOrDefault(element => element.Name.ToString().Equals("items"));
@@ -51,7 +52,7 @@ namespace Dorlania.CYTETEC.PrintCreator.Search.DatabaseEngine
             // With no sub-problems the problem's own items and remarks decide the result.
             return xelement3 == null
                 ? xelement1 == null || isMatchProblem(attributes, conditions)
-                : isMatchSmallProblems(attributes, xelement3.Elements(), smallProblemMatchInfo, conditions);
+                : isMatchSmallProblems(attributes, xelement3.Elements(), out smallProblemMatchInfo, conditions);
         }
 
         public string SearchType => "normal";
@@ -64,13 +65,13 @@ namespace Dorlania.CYTETEC.PrintCreator.Search.DatabaseEngine
         }
 
         private bool isMatchSmallProblems(IEnumerable<XAttribute> attributes, IEnumerable<XElement> elements,
-            bool[] smallProblemMatchInfo, IEnumerable<XElement> bigProblemConditions)
+            out bool[] smallProblemMatchInfo, IEnumerable<XElement> bigProblemConditions)
         {
             var source =
                 elements.Select(smallProblem => new
                 {
                     smallProblem = smallProblem,
-                    items = smallProblem.Element("items")
+                    items = smallProblem.Elements("items")
                 }).Select(itemsInfo => new
                 {
                     itemsInfo = itemsInfo,
@@ -84,9 +85,8 @@ namespace Dorlania.CYTETEC.PrintCreator.Search.DatabaseEngine
             var flagArray = source.Select(conditions => isMatchProblem(attributes,
                     bigProblemConditions == null ? conditions : bigProblemConditions.Union(conditions)))
                 .ToArray();
-            // Which sub-problems matched is reported through the caller's smallProblemMatchInfo.
-            if (smallProblemMatchInfo != null)
-                Array.Copy(flagArray, smallProblemMatchInfo, Math.Min(flagArray.Length, smallProblemMatchInfo.Length));
+            // Which sub-problems matched goes back to the caller as smallProblemMatchInfo.
+            smallProblemMatchInfo = flagArray;
             return flagArray.Any(matched => matched);
         }
     }

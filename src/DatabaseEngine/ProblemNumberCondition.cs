@@ -30,8 +30,9 @@ namespace Dorlania.CYTETEC.PrintCreator.Search.DatabaseEngine
 
         /// <inheritdoc />
         public bool IsMatch(IEnumerable<XAttribute> attributes,
-            IEnumerable<XElement> elements, bool[] smallProblemMatchInfo)
+            IEnumerable<XElement> elements, out bool[] smallProblemMatchInfo)
         {
+            smallProblemMatchInfo = null;
             // With no numberinformation, the number search does not filter and every problem
             // matches.
             if (children == null || !children.Any()) { return true; }
@@ -43,7 +44,7 @@ namespace Dorlania.CYTETEC.PrintCreator.Search.DatabaseEngine
             if (items == null) { return false; }
 
             // Both children see just the children of the items element, and smallProblemMatchInfo
-            // is not used.
+            // stays null.
             return children.All(condition =>
                 condition.IsMatch(attributes, items.Elements()));
         }

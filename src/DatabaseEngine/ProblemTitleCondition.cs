@@ -21,17 +21,18 @@ namespace Dorlania.CYTETEC.PrintCreator.Search.DatabaseEngine
         }
 
         public bool IsMatch(IEnumerable<XAttribute> attributes, IEnumerable<XElement> elements,
-            bool[] smallProblemMatchInfo)
+            out bool[] smallProblemMatchInfo)
         {
+            smallProblemMatchInfo = null;
             if (child == null)
                 return true;
             var xelement1 = elements.FirstOrDefault(element => element.Name.ToString().Equals("title"));
             var xelement2 = elements.FirstOrDefault(element => element.Name.ToString().Equals("smallproblems"));
             var flag = isMatchProblem(xelement1);
             // The problem matches when its own title or the title of one of its sub-problems
-            // matches; smallProblemMatchInfo is left alone when there are no sub-problems.
+            // matches; smallProblemMatchInfo stays null when there are no sub-problems.
             if (xelement2 != null)
-                flag |= isMatchSmallProblems(xelement2.Elements(), smallProblemMatchInfo);
+                flag |= isMatchSmallProblems(xelement2.Elements(), out smallProblemMatchInfo);
             return flag;
         }
 
@@ -51,16 +52,16 @@ namespace Dorlania.CYTETEC.PrintCreator.Search.DatabaseEngine
             return child.IsMatch(xattrList, (IEnumerable<XElement>)null);
         }
 
-        private bool isMatchSmallProblems(IEnumerable<XElement> elements, bool[] smallProblemMatchInfo)
+        private bool isMatchSmallProblems(IEnumerable<XElement> elements, out bool[] smallProblemMatchInfo)
         {
+            smallProblemMatchInfo = null;
             if (child == null)
                 return true;
             var source =
                 elements.Select(smallProblem => smallProblem.Element("title"));
             var flagArray = source.Select(problemTitle => isMatchProblem(problemTitle)).ToArray();
-            // The per-sub-problem result goes into the caller's smallProblemMatchInfo.
-            if (smallProblemMatchInfo != null)
-                Array.Copy(flagArray, smallProblemMatchInfo, Math.Min(flagArray.Length, smallProblemMatchInfo.Length));
+            // The per-sub-problem result goes back to the caller as smallProblemMatchInfo.
+            smallProblemMatchInfo = flagArray;
             return flagArray.Any(matched => matched);
         }
     }

@@ -128,10 +128,10 @@ namespace Dorlania.CYTETEC.PrintCreator.Search.DatabaseEngine
                 case "smallproblems":
                 case "smallproblem":
                     // The deferred Select is evaluated when the new XElement is built, so each
-                    // child is converted exactly once and the default createType true applies to
+                    // child is converted exactly once and the caller's createType applies to
                     // nested items.
                     var childs = problem.Elements().Select(childElement => 
-                        createPromblemXML(condition, changer, childElement));
+                        createPromblemXML(condition, changer, childElement, createType));
                     result = new XElement(problem.Name, problem.Attributes(), childs);
                     // Runs after the children are built, because informations only exists once the
                     // items child has been converted.

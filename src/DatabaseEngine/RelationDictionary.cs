@@ -128,16 +128,16 @@ namespace Dorlania.CYTETEC.PrintCreator.Search.DatabaseEngine
         {
             XmlDictionaryFileWriter writer = new XmlDictionaryFileWriter();
             // Uses the dictionary directly, so this is meant for the instance built without a
-            // cache.
+            // cache. A null field is left out and reads back as null.
             foreach (KeyValuePair<string, List<RelationInfo>> pair in dictionary)
             {
                 XElement element = new XElement("problem",
                                                 pair.Value.
                                                 Select(info => {return new XElement("relation", 
-                                                                                     new XAttribute("filename", info.FileName), 
-                                                                                     new XAttribute("name", info.Name),
-                                                                                     new XAttribute("relatedtype", info.RelatedType),
-                                                                                     new XAttribute("id", info.ID)); }));
+                                                                                     info.FileName == null ? null : new XAttribute("filename", info.FileName), 
+                                                                                     info.Name == null ? null : new XAttribute("name", info.Name),
+                                                                                     info.RelatedType == null ? null : new XAttribute("relatedtype", info.RelatedType),
+                                                                                     info.ID == null ? null : new XAttribute("id", info.ID)); }));
                 writer.Add(pair.Key, element);
             }
             writer.Save(relationCachePath);

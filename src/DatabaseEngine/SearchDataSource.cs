@@ -52,11 +52,16 @@ namespace Dorlania.CYTETEC.PrintCreator.Search.DatabaseEngine
                         if (reader != null)
                         {
                             reader.MoveToContent();
-                            while (reader.Read())
+                            // ReadFrom already moves past a problem, so only other nodes are Read.
+                            while (!reader.EOF)
                                 if (reader.NodeType == XmlNodeType.Element && reader.Name.Equals("problem"))
+                                {
                                     if (XNode.ReadFrom(reader) is XElement xelement1 &&
                                         SearchEngineTool.IsAvailableProblem(xelement1))
                                         ++num1;
+                                }
+                                else
+                                    reader.Read();
                         }
                     }
                 }
@@ -83,7 +88,7 @@ namespace Dorlania.CYTETEC.PrintCreator.Search.DatabaseEngine
                     if (reader != null)
                     {
                         reader.MoveToContent();
-                        while (reader.Read())
+                        while (!reader.EOF)
                         {
                             // Cancellation is checked on every reader node, not just on problems,
                             // so it takes effect within one node.
@@ -108,8 +113,8 @@ namespace Dorlania.CYTETEC.PrintCreator.Search.DatabaseEngine
                                     }
                                 }
 
-                                // ReadFrom moves the reader past the element, so the next Read
-                                // continues after this problem.
+                                // ReadFrom moves the reader past the element, so the loop goes on
+                                // from the node after this problem without a Read.
                                 var problemNode = XNode.ReadFrom(reader) as XElement;
                                 var xattribute1 = element.Attribute("idxbasepath");
                                 if (xattribute1 != null)
@@ -123,6 +128,8 @@ namespace Dorlania.CYTETEC.PrintCreator.Search.DatabaseEngine
                                     problemNode.SetAttributeValue("udb", null);
                                 yield return problemNode;
                             }
+                            else
+                                reader.Read();
                         }
                     }
                 }

@@ -68,7 +68,8 @@ namespace Dorlania.CYTETEC.PrintCreator.Search.DatabaseEngine
                 try
                 {
                     transform.Load(xsltFilePath, settings, resolver);
-                    transform.Transform(XmlReader.Create(sourcePath), null, writer, resolver);
+                    using (var source = XmlReader.Create(sourcePath))
+                        transform.Transform(source, null, writer, resolver);
 
                 }
                 catch (Exception)

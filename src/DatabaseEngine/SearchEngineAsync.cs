@@ -168,8 +168,7 @@ namespace Dorlania.CYTETEC.PrintCreator.Search.DatabaseEngine
 
                 problemCount = searchSource.ProblemCount;
 
-                // Stays null in this method; the condition and AddSmallProblemInfo receive null
-                // every time.
+                // Set by each isMatch to the problem's small-problem flags for AddSmallProblemInfo.
                 bool[] smallProblemMatchInfo = null;
 
                 XElement resultRef = new XElement("problems", new XAttribute("problemcount", ProblemCount.ToString()));
@@ -180,7 +179,7 @@ namespace Dorlania.CYTETEC.PrintCreator.Search.DatabaseEngine
                 foreach (XElement element in searchSource)
                 {
                     // 条件に一致する問題なら結果に追加する
-                    if (isMatch(element, smallProblemMatchInfo))
+                    if (isMatch(element, out smallProblemMatchInfo))
                     {
                         var problem = ProblemXMLFactory.AddSmallProblemInfo(element, smallProblemMatchInfo);
 
@@ -272,9 +271,10 @@ namespace Dorlania.CYTETEC.PrintCreator.Search.DatabaseEngine
             Dispose();
         }
 
-        private bool isMatch(XElement problem, bool[] smallProblemMatchInfo)
+        private bool isMatch(XElement problem, out bool[] smallProblemMatchInfo)
         {
-            return (condition == null) ? true : condition.IsMatch(problem.Attributes(), problem.Elements(), smallProblemMatchInfo);
+            smallProblemMatchInfo = null;
+            return (condition == null) ? true : condition.IsMatch(problem.Attributes(), problem.Elements(), out smallProblemMatchInfo);
         }
     }
 }

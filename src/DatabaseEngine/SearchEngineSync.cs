@@ -12,8 +12,7 @@ namespace Dorlania.CYTETEC.PrintCreator.Search.DatabaseEngine
     class SearchEngineSync
     {
         /// <summary>
-        /// Never reset, so a second Start on the same instance can report related problems from the
-        /// earlier run.
+        /// Reset by each Start.
         /// </summary>
         bool existsRelatedProblem = false;  // 関連問題が存在しているか
 
@@ -45,6 +44,7 @@ namespace Dorlania.CYTETEC.PrintCreator.Search.DatabaseEngine
 
             XElement resultRef = null;
             XElement nonAvailableResultRef = null;
+            this.existsRelatedProblem = false;
 
             // Null worker: the source runs without progress reporting or cancellation.
             var searchSource = this.SearchDataFactory.Create(null);
@@ -53,7 +53,7 @@ namespace Dorlania.CYTETEC.PrintCreator.Search.DatabaseEngine
 
             this.ProblemCount = searchSource.ProblemCount;
 
-            // Always null here, matching the async engine.
+            // Set by each isMatch to the problem's small-problem flags, matching the async engine.
             bool[] smallProblemMatchInfo = null;
 
             resultRef = new XElement("problems", new XAttribute("problemcount", this.ProblemCount.ToString()));
@@ -64,7 +64,7 @@ namespace Dorlania.CYTETEC.PrintCreator.Search.DatabaseEngine
             foreach (XElement element in searchSource)
             {
                 // 条件に一致する問題なら結果に追加する
-                if (isMatch(element, smallProblemMatchInfo))
+                if (isMatch(element, out smallProblemMatchInfo))
                 {
                     var problem = ProblemXMLFactory.AddSmallProblemInfo(element, smallProblemMatchInfo);
 
@@ -95,9 +95,10 @@ namespace Dorlania.CYTETEC.PrintCreator.Search.DatabaseEngine
             return this.Result;
         }
         
-        private bool isMatch(XElement problem, bool[] smallProblemMatchInfo)
+        private bool isMatch(XElement problem, out bool[] smallProblemMatchInfo)
         {
-            return (this.Condition == null) ? true : this.Condition.IsMatch(problem.Attributes(), problem.Elements(), smallProblemMatchInfo);
+            smallProblemMatchInfo = null;
+            return (this.Condition == null) ? true : this.Condition.IsMatch(problem.Attributes(), problem.Elements(), out smallProblemMatchInfo);
         }
     }
 }

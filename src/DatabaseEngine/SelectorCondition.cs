@@ -61,8 +61,9 @@ namespace Dorlania.CYTETEC.PrintCreator.Search.DatabaseEngine
                 }
             }
 
-            // Ids serve as both keys and values; only key lookup is used.
-            children = idAttributes.ToDictionary(idAttr => idAttr);
+            // Ids serve as both keys and values; only key lookup is used. A selector id that the
+            // type tree lacks is accepted on its own, as without a tree.
+            children = (idAttributes ?? new string[] { selectorID.Value }).ToDictionary(idAttr => idAttr);
         }
 
         public bool IsMatch(IEnumerable<XAttribute> attributes, IEnumerable<XElement> elements)

@@ -43,8 +43,8 @@ namespace Dorlania.CYTETEC.PrintCreator.Search.DatabaseEngine
                 return false;
             }
 
-            // Keeps only elements whose type attribute exactly equals typeId, while attributes
-            // pass through unfiltered. The query is lazy and is filtered when the child enumerates
+            // Keeps only elements whose type attribute exactly equals typeId (none when the type
+            // has no id), while attributes pass through unfiltered. The query is lazy and is filtered when the child enumerates
             // it.
             IEnumerable<XElement> selectedElement = elements.Select(element =>
                                                         new
@@ -52,7 +52,7 @@ namespace Dorlania.CYTETEC.PrintCreator.Search.DatabaseEngine
                                                             element = element,
                                                             attr = element.Attribute("type")
                                                         })
-                                                        .Where(c => c.attr != null && this.typeId.Equals(c.attr.Value))
+                                                        .Where(c => c.attr != null && string.Equals(this.typeId, c.attr.Value))
                                                         .Select(c => c.element);
             
             return this.child.IsMatch(attributes, selectedElement);
