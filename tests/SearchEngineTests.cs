@@ -55,21 +55,40 @@ namespace Dorlania.CYTETEC.PrintCreator.Search.Tests
 
         /// <summary>
         /// AND/OR: items in a type are ORed unless the type says "and"; the content class ORs its types unless the items
-        /// say "and" (a second type, 難易度, is checked that no problem has).
+        /// say "and" (a second type, 難易度, is checked that no problem has; without an id it matches no item).
         /// </summary>
         [Theory]
-        [InlineData(null, null, "Q0001,Q0003")]
-        [InlineData(null, "and", "Q0003")]
-        [InlineData("and", null, "")]
-        public void AndOrOfConditions(string itemsSearchType, string typeSearchType, string expected)
+        [InlineData(null, null, "2", "Q0001,Q0003")]
+        [InlineData(null, "and", "2", "Q0003")]
+        [InlineData("and", null, "2", "")]
+        [InlineData(null, null, null, "Q0001,Q0003")]
+        public void AndOrOfConditions(string itemsSearchType, string typeSearchType, string secondTypeID, string expected)
         {
             XDocument doc = SampleTarget.LoadConditions();
             XElement content = GlobalMethod.GetItemsElement(doc.Root, "content");
             content.SetAttributeValue("searchtype", itemsSearchType);
             content.Element("type").SetAttributeValue("searchtype", typeSearchType);
-            content.Add(new XElement("type", new XAttribute("id", "2"), new XAttribute("name", "難易度"),
+            content.Add(new XElement("type", secondTypeID == null ? null : new XAttribute("id", secondTypeID), new XAttribute("name", "難易度"),
                 new XElement("item", new XAttribute("id", "1"), new XAttribute("name", "易"), new XAttribute("select", "true"))));
             select(doc, "content", "11", "21");
+
+            Assert.Equal(expected, names(SampleTarget.Search(SampleTarget.NormalCondition(doc.Root)).Result));
+        }
+
+        /// <summary>
+        /// The checked items of every group in a type count, whatever searchtype other than and/or each group carries
+        /// (here 関数 has an empty one): 連立方程式 and 一次関数 are both needed under "and", either under "or".
+        /// </summary>
+        [Theory]
+        [InlineData("and", "")]
+        [InlineData("or", "Q0002,Q0003")]
+        public void ItemsOfEveryGroupCount(string typeSearchType, string expected)
+        {
+            XDocument doc = SampleTarget.LoadConditions();
+            XElement type = GlobalMethod.GetItemsElement(doc.Root, "content").Element("type");
+            type.SetAttributeValue("searchtype", typeSearchType);
+            type.Elements("item").Single(item => (string)item.Attribute("id") == "20").SetAttributeValue("searchtype", "");
+            select(doc, "content", "12", "21");
 
             Assert.Equal(expected, names(SampleTarget.Search(SampleTarget.NormalCondition(doc.Root)).Result));
         }
@@ -90,6 +109,34 @@ namespace Dorlania.CYTETEC.PrintCreator.Search.Tests
             setFreeword(doc.Root, box, word);
 
             Assert.Equal(expected, names(SampleTarget.Search(SampleTarget.NormalCondition(doc.Root)).Result));
+        }
+
+        /// <summary>
+        /// Small problems: each is searched with its own items plus the problem's, and the result marks the ones that
+        /// matched every condition (matched="true"). Here (1) has no items and (2) has 一次関数, which the problem lacks.
+        /// </summary>
+        [Theory]
+        [InlineData("21", null, null, "(2) グラフ")]
+        [InlineData("11", "title", "グラフ", "(2) グラフ")]
+        [InlineData(null, "information", "一次関数", "(2) グラフ")]
+        public void SearchBySmallProblems(string content, string box, string word, string expected)
+        {
+            XDocument doc = SampleTarget.LoadConditions();
+            select(doc, "content", content);
+            if (box != null)
+            {
+                setFreeword(doc.Root, box, word);
+            }
+            XElement problems = XElement.Parse("<problems><problem filepath=\"Q0004.SDW\"><title>方程式とグラフ</title>"
+                + "<items><item class=\"content\" type=\"1\" id=\"11\"/></items><smallproblems>"
+                + "<smallproblem><title>(1) 解</title></smallproblem>"
+                + "<smallproblem><title>(2) グラフ</title><items><item class=\"content\" type=\"1\" id=\"21\"/></items></smallproblem>"
+                + "</smallproblems></problem></problems>");
+
+            XElement result = SampleTarget.Search(SampleTarget.NormalCondition(doc.Root), new SearchDataXMLFactory(problems)).Result;
+            Assert.Equal("Q0004", names(result));
+            Assert.Equal(expected, string.Join(",", result.Descendants("smallproblem")
+                .Where(smallProblem => (string)smallProblem.Attribute("matched") == "true").Select(smallProblem => (string)smallProblem.Element("title"))));
         }
 
         /// <summary>A problem-text word is looked for in the text the host makes of each extracted problem file.</summary>
@@ -125,6 +172,42 @@ namespace Dorlania.CYTETEC.PrintCreator.Search.Tests
             numberInformation.Descendants("inputbox").Single().SetElementValue("numbervalue", number);
 
             Assert.Equal(expected, names(SampleTarget.Search(new ProblemNumberCondition(doc.Root, SampleTarget.Changer(doc.Root))).Result));
+        }
+
+        /// <summary>A selected unit that the target's content tree lacks (一次関数 21 here) is searched by its own id.</summary>
+        [Fact]
+        public void SearchByNumberInUnitMissingFromTree()
+        {
+            XDocument doc = SampleTarget.LoadConditions();
+            GlobalMethod.GetItemsElement(doc.Root, "content").Descendants("item").Single(item => (string)item.Attribute("id") == "21").Remove();
+            XElement numberInformation = doc.Root.Element("numberinformation");
+            foreach (XElement element in numberInformation.Descendants("selector"))
+            {
+                element.SetAttributeValue("select", "false");
+            }
+            numberInformation.Descendants("selectortype").Single().Add(
+                new XElement("selector", new XAttribute("name", "一次関数"), new XAttribute("select", "true"), new XElement("id", "21")));
+            numberInformation.Descendants("inputbox").Single().SetElementValue("numbervalue", "1-3");
+
+            Assert.Equal("Q0003", names(SampleTarget.Search(new ProblemNumberCondition(doc.Root, SampleTarget.Changer(doc.Root))).Result));
+        }
+
+        /// <summary>Every problem of a problem_info.xml is read, also when no whitespace separates them.</summary>
+        [Fact]
+        public void AdjacentProblemsAreAllRead()
+        {
+            string directory = Path.Combine(GlobalMethod.CYTETECDataPath, "Adjacent");
+            Directory.CreateDirectory(directory);
+            File.WriteAllText(Path.Combine(directory, "problem_info.xml"),
+                "<problems><problem filepath=\"A1.SDW\"/><problem filepath=\"A2.SDW\"/><problem filepath=\"A3.SDW\"/></problems>");
+            try
+            {
+                Assert.Equal("A1,A2,A3", names(SampleTarget.Search(null, new SearchDataSourceFactory(GlobalMethod.CreateSearchDataXMLFromProblemInfoPath("Adjacent"))).Result));
+            }
+            finally
+            {
+                Directory.Delete(directory, true);
+            }
         }
 
         /// <summary>MainWindow.startFilterSearch: the filter's free words search the last result only, without its checks.</summary>
