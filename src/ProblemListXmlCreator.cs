@@ -129,7 +129,7 @@ namespace Dorlania.CYTETEC.PrintCreator.Search {
           // the detached element and has no effect on dataSource.
           targetElement.Remove();
         }
-        foreach (var type in typeElements) {
+        foreach (var type in typeElements.ToList()) {
           var targetCollection = this.getTargetCollectionFromFile(targetListDocument, (string)type.Attribute("id"));
           if (targetCollection != null) {
             // Items with id "0" are always kept here, apparently as grouping nodes. They are
@@ -141,8 +141,8 @@ namespace Dorlania.CYTETEC.PrintCreator.Search {
             }
             this.removeUnnecessaryItem(type);
           } else {
-            // A type absent from the target list is dropped entirely. Because typeElements is
-            // lazy, removing the current type can end the loop early.
+            // A type absent from the target list is dropped entirely. The loop runs over a copy
+            // of typeElements, so removing the current type does not end it early.
             type.Remove();
           }
         }
@@ -152,9 +152,8 @@ namespace Dorlania.CYTETEC.PrintCreator.Search {
     private List<string> getTargetCollectionFromFile(XDocument targetListDocument, string id) {
       if (targetListDocument != null && targetListDocument.Root != null) {
         var typeElements = targetListDocument.Root.Elements("type").Where(type => (string)type.Attribute("id") == id);
-        // The Where result is never null. A missing id gives an empty list, not null, so every
-        // item except id "0" is removed in that case.
-        if (typeElements != null) {
+        // A missing id gives null, so AdjustTarget removes that type.
+        if (typeElements.Any()) {
           var targets = typeElements.Elements("target").Select(target => (string)target.Attribute("id")).Distinct();
           return targets.ToList();
         }

@@ -24,6 +24,28 @@ namespace Dorlania.CYTETEC.PrintCreator.Search.Tests
             Assert.Equal(new[] { Path.Combine(GlobalMethod.CYTETECDataPath, @"MATH\DB1", "problem_info.xml") }, searchList.Select(e => (string)e.Attribute("directory")));
         }
 
+        /// <summary>MainWindow.getSearchTargetDocument: the target list keeps only the listed targets, and a type it lacks is removed.</summary>
+        [Fact]
+        public void TargetListNarrowsEveryTypeOfTheTargetSection()
+        {
+            string folder = Path.Combine(GlobalMethod.CYTETECTempPath, "MakerTargets");
+            Directory.CreateDirectory(folder);
+            File.WriteAllText(Path.Combine(folder, "target_list.xml"), "<targets><type id=\"1\"><target id=\"A\"/></type><type id=\"3\"><target id=\"C\"/></type></targets>");
+            var doc = XDocument.Parse("<conditions><items class=\"target\"><type id=\"1\"><item id=\"A\"/><item id=\"B\"/></type>" +
+                "<type id=\"2\"><item id=\"X\"/></type><type id=\"3\"><item id=\"C\"/><item id=\"D\"/></type></items></conditions>");
+            try
+            {
+                new ProblemListXmlCreator(folder).AdjustTarget(doc);
+            }
+            finally
+            {
+                Directory.Delete(folder, true);
+            }
+
+            var types = doc.Root.Element("items").Elements("type");
+            Assert.Equal(new[] { "1:A", "3:C" }, types.Select(type => (string)type.Attribute("id") + ":" + string.Join(",", type.Elements("item").Select(item => (string)item.Attribute("id")))));
+        }
+
         /// <summary>A package is available only when enabled for "print", with a readable expiry date not passed.</summary>
         [Theory]
         [InlineData("print=\"true\"", true)]
