@@ -50,8 +50,8 @@ namespace Dorlania.CYTETEC.PrintCreator.Search
             this.selectElement = selectElement;
 
             string id = selectElement == null ? null : (string)selectElement.Attribute("id");
-            // A missing id gives a null key, and the dictionary indexer throws on a null key.
-            changer = GlobalSearchDataTables.ChangerDictionary[id];
+            // A missing id gives no changer, so item IDs are compared as they are.
+            changer = id == null ? null : GlobalSearchDataTables.ChangerDictionary[id];
         }
 
         public string IsTypeSelected(string className, string typeID)
@@ -145,7 +145,7 @@ namespace Dorlania.CYTETEC.PrintCreator.Search
             }
 
             string id = selectElement == null ? null : (string)selectElement.Attribute("id");
-            changer = GlobalSearchDataTables.ChangerDictionary[id];
+            changer = id == null ? null : GlobalSearchDataTables.ChangerDictionary[id];
         }
 
         public string IsTypeSelected(string className, string typeID)

@@ -104,6 +104,11 @@ namespace Dorlania.CYTETEC.PrintCreator.Search.Tests
             SearchItem wrapper = ItemTypeCollection.CreateItemTypeCollection(doc.Root, ItemTypeCollection.ItemsClassName.content).Types.Single().Children.Single();
             Assert.Null(wrapper.IsChecked);
             Assert.Equal(new bool?[] { null, false }, wrapper.Children.Select(group => group.IsChecked));
+
+            // An information without an id (a problem registered from old data) gives the same selection.
+            XElement noID = new XElement(problem.Informations[0].Element);
+            noID.SetAttributeValue("id", null);
+            Assert.Equal(doc.ToString(), Copier.CopySelection(SampleTarget.LoadConditions(), new SameThemeSelectInfo(noID, null)).ToString());
         }
 
         [Fact]
@@ -128,6 +133,11 @@ namespace Dorlania.CYTETEC.PrintCreator.Search.Tests
             XDocument doc = Copier.CopySelection(prepareSimilarSearch(problems[0], "samecondition"), new SameConditionSelectInfo(problems[0].OriginalConditionXmlData));
 
             Assert.Equal("Q0002.SDW,Q0003.SDW", fileNames(SampleTarget.Search(SampleTarget.NormalCondition(doc.Root)).Result));
+
+            // Original conditions without an id copy the same selection.
+            XElement noID = new XElement(problems[0].OriginalConditionXmlData);
+            noID.SetAttributeValue("id", null);
+            Assert.Equal(doc.ToString(), Copier.CopySelection(SampleTarget.LoadConditions(), new SameConditionSelectInfo(noID)).ToString());
         }
     }
 }
