@@ -232,6 +232,7 @@ namespace Dorlania.CYTETEC.PrintCreator.Search
             this.CategoryCollection = searchTarget.CategoryCollection;
             this.BookCollection = searchTarget.BookCollection;
             this.CustomBookCollection = searchTarget.CustomBookCollection;
+            this.CustomGroupCollection = searchTarget.CustomGroupCollection;
         }
 
         #region 定義
@@ -605,9 +606,9 @@ namespace Dorlania.CYTETEC.PrintCreator.Search
             int bookNoIndex = 0;
             foreach (var book in orderList)
             {
-                // Order entries with no ID, or naming a book outside this product, are skipped and
-                // use up no number.
-                if (book != null && string.IsNullOrEmpty(book.ID) == false && bookDictionary.TryGetValue(book.ID, out Target? target))
+                // Order entries with no ID, naming a book outside this product or a book already
+                // placed, are skipped and use up no number.
+                if (book != null && string.IsNullOrEmpty(book.ID) == false && bookDictionary.TryGetValue(book.ID, out Target? target) && target.No == -1)
                 {
                     target.No = bookNoArray[bookNoIndex];
                     target.Key = book.Key;
