@@ -181,8 +181,8 @@ namespace Dorlania.CYTETEC.PrintCreator.Search
                 // 先が存在する場合
                 if (dest.Exists)
                 {
-                    // 置き換える場合、先を削除する
-                    if (isReplace == true) DirectoryDelete(dest);
+                    // 置き換える場合、先を削除する（コピー元が無い場合は削除しない）
+                    if (isReplace == true && source.Exists) DirectoryDelete(dest);
 
                     // 置き換えを決めていない場合、エラーとする
                     else if (isReplace == null) return ResultType.DestExist;
@@ -193,7 +193,7 @@ namespace Dorlania.CYTETEC.PrintCreator.Search
                 }
 
                 // This check runs after the destination step. With isReplace true and a missing
-                // source, the destination is already deleted when SourceNotFound is returned.
+                // source, the destination is left as it was when SourceNotFound is returned.
                 if (!source.Exists) return ResultType.SourceNotFound;
 
                 // ディレクトリを作成
@@ -576,11 +576,11 @@ namespace Dorlania.CYTETEC.PrintCreator.Search
                     case GetXMLFileVersionReturnValue.Success:
                         // Versions are compared as doubles, so "1.10" and "1.1" count as the same
                         // version.
+                        ans = true;
                         if (sourceVer != distVer)
                         {
                             ans = GlobalMethod.FileCopy(sourceFilePath, destFilePath);
                         }
-                        ans = true;
                         break;
 
                     // ユーザ環境にデータが無いか、ファイルバージョンが無いので、必ず入れ替える
@@ -1270,7 +1270,7 @@ namespace Dorlania.CYTETEC.PrintCreator.Search
             foreach (var item in searchList.Elements())
             {
                 var temp = item.Attribute("directory");
-                var directory = temp == null ? "problem_info.xml" : temp.Value;
+                var directory = temp == null ? string.Empty : temp.Value;
 
                 // The relative "directory" attribute becomes an absolute problem_info.xml path
                 // under the Data root. Example: "MATH\A" gives "<Data>\MATH\A\problem_info.xml".
@@ -1313,7 +1313,7 @@ namespace Dorlania.CYTETEC.PrintCreator.Search
             foreach (var item in searchList.Elements())
             {
                 var temp = item.Attribute("directory");
-                var directory = temp == null ? "problem_info.xml" : temp.Value;
+                var directory = temp == null ? string.Empty : temp.Value;
 
                 var problemInfoPath = Path.Combine(basePath, directory, "problem_info.xml");
 

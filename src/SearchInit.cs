@@ -41,9 +41,10 @@ namespace Dorlania.CYTETEC.PrintCreator.Search
 					this.SearchInitPath = Path.Combine(this.SearchConditionTempDirectory, "searchinit.xml");
 				}
 				// When the view has no saved directory, a fresh temp directory is seeded from the
-				// global searchinit.xml.
+				// global searchinit.xml; one left over from an earlier session is deleted first.
 				if (GlobalMethod.DirectoryCopy(this.SearchConditionOriginalDirectory, this.SearchConditionTempDirectory, true) == GlobalMethod.ResultType.SourceNotFound)
 				{
+					GlobalMethod.DirectoryDelete(this.SearchConditionTempDirectory);
 					Directory.CreateDirectory(this.SearchConditionTempDirectory);
 					if (File.Exists(GlobalSearchInit.SearchInitPath))
 					{

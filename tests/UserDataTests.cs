@@ -125,6 +125,15 @@ namespace Dorlania.CYTETEC.PrintCreator.Search.Tests
                 Assert.Equal(("DB1", SearchInit.WayType.Number), (restored.LastSearchTarget, restored.LastSearchWay.Value));
                 // A view with no saved settings starts from the last ones any view saved.
                 Assert.Equal("DB1", new SearchInit(96, true).LastSearchTarget);
+
+                // Editing one with no saved settings drops a temp folder left by an earlier session,
+                string stale = Path.Combine(GlobalMethod.CYTETECTempPath, "TempSearch", "MATH");
+                Directory.CreateDirectory(stale);
+                new SearchInit(96, false);
+                Assert.False(Directory.Exists(stale));
+                // but the copy of a missing folder leaves an existing destination as it was.
+                Assert.Equal(GlobalMethod.ResultType.SourceNotFound, GlobalMethod.DirectoryCopy(written[1], written[0], true));
+                Assert.True(File.Exists(Path.Combine(written[0], "searchinit.xml")));
             }
             finally
             {
