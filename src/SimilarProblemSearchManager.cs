@@ -538,7 +538,7 @@ namespace Dorlania.CYTETEC.PrintCreator.Search
 
                 // A missing id hashes as the empty string does. Equals still treats it as
                 // different from "", so Distinct keeps both.
-                return ((string)obj.Attribute("id")).GetHashCode();
+                return ((string)obj.Attribute("id") ?? string.Empty).GetHashCode();
             }
         }
 

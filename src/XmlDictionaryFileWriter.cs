@@ -58,7 +58,7 @@ namespace Dorlania.CYTETEC.PrintCreator.Search
 		public void Save(string path)
 		{
 			var filePath = Path.GetDirectoryName(path);
-			if (Directory.Exists(filePath) == false) { Directory.CreateDirectory(filePath); }
+			if (!string.IsNullOrEmpty(filePath) && Directory.Exists(filePath) == false) { Directory.CreateDirectory(filePath); }
 
 			// ここではディレクトリを先に作るだけ
 			// ファイル自体は後で作る
