@@ -287,7 +287,16 @@ namespace Dorlania.CYTETEC.PrintCreator.Search
                     totalCount++;
 
                     // インポートプロジェクトファイルの確認
-                    ImportResult result = this.importProblemInfoFile(fileInfo);
+                    ImportResult result;
+                    try
+                    {
+                        result = this.importProblemInfoFile(fileInfo);
+                    }
+                    catch (Exception ex)
+                    {
+                        this.LastMessage = ex.Message;
+                        result = ImportResult.Error;
+                    }
 
                     string logMessage = string.Empty;
                     if (!string.IsNullOrEmpty(this.LastImportData))
