@@ -345,9 +345,8 @@ namespace Dorlania.CYTETEC.PrintCreator.Search
             // 問題や詳細の検索情報の取得を行う
             var dir = System.IO.Path.Combine(GlobalMethod.CYTETECDataPath, target.Directory);
             var xmlPath = System.IO.Path.Combine(dir, "search_info.xml");
-            // If search_info.xml cannot be read, DataSourceDocument keeps its earlier value, so a
-            // failed switch can still pass the check below with the previous target's data and
-            // then show the new target's name.
+            // If search_info.xml cannot be read, DataSourceDocument keeps its earlier value and the
+            // previous target stays set.
             var doc = GlobalMethod.GetDocument(xmlPath);
             if (doc != null)
             {
@@ -357,7 +356,7 @@ namespace Dorlania.CYTETEC.PrintCreator.Search
             }
 
             // 情報取得処理が成功した場合
-            if (this.ucSearchDetailMain.DataSourceDocument != null)
+            if (doc != null && this.ucSearchDetailMain.DataSourceDocument != null)
             {
                 // 検索画面と同じくXML上の種別と問題IDを修正
                 GlobalMethod.SetSearchTypeAndID(this.ucSearchDetailMain.DataSourceDocument.Root, target.Directory);
@@ -519,8 +518,10 @@ namespace Dorlania.CYTETEC.PrintCreator.Search
         /// <summary>ユーザーデータベースに問題を登録します</summary>
         private string createProblem(RegisterMode registerMode)
         {
-            // Any exception during writing returns null, and the caller reports the whole
-            // registration as failed.
+            System.IO.BinaryWriter binaryWriter = null;
+            System.IO.BinaryReader binaryReader = null;
+            // Any exception during writing closes both files and returns null, and the caller
+            // reports the whole registration as failed.
             try
             {
                 string fullPath;
@@ -552,15 +553,18 @@ namespace Dorlania.CYTETEC.PrintCreator.Search
                 }
 
                 fullPath = System.IO.Path.Combine(dirString, fileName);
-                if (registerMode == RegisterMode.Change)
+                // Change, and an overwrite whose file is the source itself, write to a sibling
+                // ".SDW" file first, because the source is still read from originalFilePath while
+                // this file is being written.
+                bool replacesSource = registerMode == RegisterMode.Change || string.Equals(
+                    System.IO.Path.GetFullPath(fullPath), System.IO.Path.GetFullPath(this.originalFilePath), StringComparison.OrdinalIgnoreCase);
+                if (replacesSource)
                 {
-                    // Change writes to a sibling ".SDW" file first, because the source is still
-                    // read from originalFilePath while this file is being written.
                     fullPath += ".SDW";
                 }
                 // FileMode.Create truncates any existing file, so an overwrite registration fully
                 // replaces the earlier content.
-                var binaryWriter = new System.IO.BinaryWriter(System.IO.File.Open(fullPath, System.IO.FileMode.Create), Encoding.GetEncoding("shift_jis"));
+                binaryWriter = new System.IO.BinaryWriter(System.IO.File.Open(fullPath, System.IO.FileMode.Create), Encoding.GetEncoding("shift_jis"));
 
                 // ロック文字を先頭に出力する(0x0000)
                 Encoding encode = Encoding.GetEncoding("shift-jis");
@@ -570,9 +574,9 @@ namespace Dorlania.CYTETEC.PrintCreator.Search
 
                 // 共通ヘッダ情報を出力
                 string outputStrings = "[作成者]" + "\n";
-                outputStrings += "原著作権者=" + this.textBoxAuthor.Text + "\n";
+                outputStrings += "作成者=" + this.textBoxAuthor.Text + "\n";
                 outputStrings += "[原著作権者]" + "\n";
-                outputStrings += "作成者=" + this.originalAuthor + "\n";
+                outputStrings += "原著作権者=" + this.originalAuthor + "\n";
                 outputStrings += "[オリジナルファイル]" + "\n";
                 outputStrings += "Original File=" + this.nativeFileName + "\n";
                 binaryWriter.Write(encode.GetBytes(outputStrings));
@@ -580,7 +584,7 @@ namespace Dorlania.CYTETEC.PrintCreator.Search
 
                 // The source is opened read-only and read from the start; for layouted problems
                 // the copy below brings over its entire content.
-                var binaryReader = new System.IO.BinaryReader(System.IO.File.Open(this.originalFilePath, System.IO.FileMode.Open, System.IO.FileAccess.Read), Encoding.GetEncoding(ENCODING_NAME));
+                binaryReader = new System.IO.BinaryReader(System.IO.File.Open(this.originalFilePath, System.IO.FileMode.Open, System.IO.FileAccess.Read), Encoding.GetEncoding(ENCODING_NAME));
 
                 if (this.isLayoutedProblem)
                 {
@@ -615,10 +619,10 @@ namespace Dorlania.CYTETEC.PrintCreator.Search
                 binaryReader.Close();
                 binaryWriter.Close();
 
-                // 変更の場合は作成したファイルをコピーした上で削除
-                if (registerMode == RegisterMode.Change)
+                // 変更・登録元自身への上書きの場合は作成したファイルをコピーした上で削除
+                if (replacesSource)
                 {
-                    // After a successful Change the temporary file replaces the source. If the
+                    // After a successful write the temporary file replaces the source. If the
                     // copy fails, the .SDW file is left in place and null is returned.
                     if (GlobalMethod.FileCopy(fullPath, this.originalFilePath) != true)
                     {
@@ -646,6 +650,8 @@ namespace Dorlania.CYTETEC.PrintCreator.Search
             }
             catch (System.Exception)
             {
+                if (binaryReader != null) binaryReader.Close();
+                if (binaryWriter != null) binaryWriter.Close();
                 return null;
             }
         }
