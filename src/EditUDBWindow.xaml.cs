@@ -190,9 +190,8 @@ namespace Dorlania.CYTETEC.PrintCreator.Search
                     }
                     catch (Exception ex)
                     {
-                        // Exceptions from building the result list are swallowed, so the list
-                        // keeps its earlier content.
-                        ex.ToString();
+                        engine.CloseProgressWindow(true);
+                        MessageBoxEx.Show(filterUserProblemWindow, ex.Message, MessageBoxButton.OK, MessageBoxImage.Error);
                     }
                 }
             });
@@ -556,7 +555,8 @@ namespace Dorlania.CYTETEC.PrintCreator.Search
                     }
                     catch (Exception ex)
                     {
-                        ex.ToString();
+                        engine.CloseProgressWindow(true);
+                        MessageBoxEx.Show(this, ex.Message, MessageBoxButton.OK, MessageBoxImage.Error);
                     }
                 }
             });
