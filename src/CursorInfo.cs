@@ -35,12 +35,12 @@ namespace Dorlania.CYTETEC.PrintCreator.Search
 			/// <summary>
 			/// X座標
 			/// </summary>
-			public uint X;
+			public int X;
 
 			/// <summary>
 			/// Y座標
 			/// </summary>
-			public uint Y;
+			public int Y;
 		}
 	}
 }

@@ -599,8 +599,8 @@ namespace Dorlania.CYTETEC.PrintCreator.Search
             [StructLayout(LayoutKind.Sequential)]
             private struct POINT
             {
-                public uint X;
-                public uint Y;
+                public int X;
+                public int Y;
             }
 
             /// <summary>
