@@ -47,6 +47,9 @@ namespace Dorlania.CYTETEC.PrintCreator.Search{
 			if (win != null) {
 				// Any mouse press in the parent window ends group-name editing; if the control is
 				// not yet in a window, no handler is attached.
+				// Loaded runs again each time the control is shown, so the handler is removed first to
+				// keep a single one.
+				win.MouseDown -= new MouseButtonEventHandler(window_MouseDown);
 				win.MouseDown += new MouseButtonEventHandler(window_MouseDown);
 			}
 		}
@@ -177,6 +180,13 @@ namespace Dorlania.CYTETEC.PrintCreator.Search{
 		}
 
 		/// <summary>
+		/// マウスが項目の上で離されたときの処理（動かさずに離したら次のドラッグの元にしない）
+		/// </summary>
+		private void listBoxCustomGroup_PreviewMouseLeftButtonUp(object sender, MouseButtonEventArgs e) {
+			dragItem = null;
+		}
+
+		/// <summary>
 		/// マウスが動いたときの処理
 		/// </summary>
 		private void listBoxCustomGroup_PreviewMouseMove(object sender, MouseEventArgs e) {
@@ -206,6 +216,12 @@ namespace Dorlania.CYTETEC.PrintCreator.Search{
 					// ドラッグ移動の開始
 					DragDrop.DoDragDrop(dragItem, dragItem, DragDropEffects.Move);
 					// ドラッグ移動の終了
+					// A drag cancelled or dropped outside the list skips the Drop handler, so the
+					// scroll timer is stopped here too.
+					if (dispatcherTimer != null) {
+						dispatcherTimer.Stop();
+						dispatcherTimer = null;
+					}
 					listBoxCustomGroup.MaxHeight = double.PositiveInfinity;
 					listBoxCustomGroup.MinHeight = 0;
 					// Restores the offset that auto-scroll kept in vscrollPos, because releasing
@@ -269,6 +285,7 @@ namespace Dorlania.CYTETEC.PrintCreator.Search{
 			// ドロップ先になる項目をリストを走査して上半分の範囲かを判定する
 			for (int i = 0; i < SearchTargetData.CustomGroupCollection.Count; i++) {
 				ListBoxItem test = listBoxCustomGroup.ItemContainerGenerator.ContainerFromIndex(i) as ListBoxItem;
+				if (test == null) continue; // 仮想化されて表示外の項目にはコンテナがない。
 				// Midpoint of item i in list coordinates. A cursor above it inserts before item i,
 				// and the mark is drawn on that item's top edge.
 				Point location = listBoxCustomGroup.PointFromScreen(test.PointToScreen(new Point(0, test.ActualHeight / 2)));
@@ -281,6 +298,7 @@ namespace Dorlania.CYTETEC.PrintCreator.Search{
 			int index = SearchTargetData.CustomGroupCollection.Count - 1;
 			if (index >= 0) {
 				ListBoxItem last = listBoxCustomGroup.ItemContainerGenerator.ContainerFromIndex(index) as ListBoxItem;
+				if (last == null) { removeInsertionAdorner(); return; }
 				Point location = listBoxCustomGroup.PointFromScreen(last.PointToScreen(new Point(0, last.ActualHeight)));
 				createInsertionAdorner(listBoxCustomGroup, 0, location.Y, siteWidth);
 			}
@@ -429,6 +447,7 @@ namespace Dorlania.CYTETEC.PrintCreator.Search{
 			// 適切な前方の項目にドラッグしてきたものを移動する
 			for (int i = 0; i < collection.Count; i++) {
 				ListBoxItem test = listBoxCustomGroup.ItemContainerGenerator.ContainerFromIndex(i) as ListBoxItem;
+				if (test == null) continue; // 仮想化されて表示外の項目にはコンテナがない。
 				Point location = listBoxCustomGroup.PointFromScreen(test.PointToScreen(new Point(0, test.ActualHeight / 2)));
 				if (mouse.Y < location.Y) {
 					// Removing the source from above i shifts i down by one. Example: moving 0 to

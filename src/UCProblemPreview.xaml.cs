@@ -127,9 +127,9 @@ namespace Dorlania.CYTETEC.PrintCreator.Search
             // The preview panel is 600 wide, so the image is rendered at 1200 pixels (twice the
             // display width) and scaled down by Stretch="Uniform".
             e.ImageWidth = (int)this.stackPanelPreview.Width * 2;
-            e.QuestionVisible = checkBoxQuestion.IsChecked.Value;
-            e.AnswerVisible = checkBoxAnswer.IsChecked.Value;
-            e.ExplanationVisible = checkBoxExplanation.IsChecked.Value;
+            e.QuestionVisible = checkBoxQuestion.IsChecked == true;
+            e.AnswerVisible = checkBoxAnswer.IsChecked == true;
+            e.ExplanationVisible = checkBoxExplanation.IsChecked == true;
         }
         private void updateImageQuestion(CreateImageEventArgs e)
         {

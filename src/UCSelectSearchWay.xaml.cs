@@ -135,10 +135,15 @@ namespace Dorlania.CYTETEC.PrintCreator.Search
             GlobalMethod.IsFlashReady = enabled;
 
             //  Flashの表示判定
-            hyperlinkInstallFlash.Visibility = Visibility.Collapsed;
+            // While Flash stays unavailable the link and warning shown below are kept; the
+            // unchanged-state branch does not draw them again.
+            if (enabled)
+            {
+                hyperlinkInstallFlash.Visibility = Visibility.Collapsed;
 
-            this.textBlockPaper.Text = this.textBlockPaperText;
-            this.textBlockPaper.Foreground = System.Windows.Media.Brushes.Black;
+                this.textBlockPaper.Text = this.textBlockPaperText;
+                this.textBlockPaper.Foreground = System.Windows.Media.Brushes.Black;
+            }
 
             // File.Exists returns false for null, so a missing data path takes the Flash-dependent
             // branch.
@@ -173,8 +178,8 @@ namespace Dorlania.CYTETEC.PrintCreator.Search
                     else
                     {
                         hyperlinkInstallFlash.Visibility = Visibility.Visible;
-                        // Clearing Inlines removes the plain text restored above before adding the
-                        // gray description and red notices.
+                        // Clearing Inlines removes the plain text before adding the gray
+                        // description and red notices.
                         this.textBlockPaper.Inlines.Clear();
 
                         var run1 = new Run(this.textBlockPaperText);
