@@ -279,8 +279,11 @@ namespace Dorlania.CYTETEC.PrintCreator.Search
 			}
 			else
 			{
-				// Without restore, the method defaults to Detail.
+				// Without restore, the method defaults to Detail, and the target tab is shown until
+				// a target is moved to.
 				searchInit.LastSearchWay = SearchInit.WayType.Detail;
+				//検索対象選択画面表示
+				this.radioButtonSelectTarget.IsChecked = true;
 			}
 
 			//前検索問題ウインドウのボタンが押された時
@@ -714,7 +717,8 @@ namespace Dorlania.CYTETEC.PrintCreator.Search
 					}
 					catch (Exception ex)
 					{
-						ex.ToString();
+						engine.CloseProgressWindow(true);
+						MessageBoxEx.Show(ex.Message, MessageBoxImage.Hand);
 					}
 				}
 			};
@@ -1284,7 +1288,8 @@ namespace Dorlania.CYTETEC.PrintCreator.Search
 					}
 					catch (Exception ex)
 					{
-						ex.ToString();
+						engine.CloseProgressWindow(true);
+						MessageBoxEx.Show(ex.Message, MessageBoxImage.Hand);
 					}
 				}
 			};

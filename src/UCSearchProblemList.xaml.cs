@@ -233,7 +233,7 @@ namespace Dorlania.CYTETEC.PrintCreator.Search
                     {
                         // A null (indeterminate) state is turned into false rather than toggled,
                         // and a disabled item keeps its state.
-                        if (problemInfo.IsChecked == null)
+                        if (problemInfo.IsChecked == null && problemInfo.IsEnabled)
                             problemInfo.IsChecked = false;
                         else
                             if (problemInfo.IsEnabled)

@@ -493,11 +493,13 @@ namespace Dorlania.CYTETEC.PrintCreator.Search
         /// </summary>
         private void initSort()
         { 
-            // Keeps the current sort choice across a rebuild, falling back to the standard sort
-            // when the new list is shorter.
+            // Keeps the current sort choice across a rebuild by its name, since the same index can
+            // name another sort in a list of another length; a name no longer listed falls back to
+            // the standard sort.
             int lastIndex = comboBoxSort.SelectedIndex;
             if (lastIndex < 0)
                 lastIndex = 0;
+            object lastName = lastIndex < comboBoxSort.Items.Count ? ((ComboBoxItem)comboBoxSort.Items[lastIndex]).Content : null;
 
             comboBoxSort.Items.Clear();
             //並び替え条件に標準を追加
@@ -526,7 +528,8 @@ namespace Dorlania.CYTETEC.PrintCreator.Search
             comboBoxSort.Items.Add(kanriItem);
             // Setting SelectedIndex raises SelectionChanged, so the chosen sort is reapplied to
             // the grid.
-            comboBoxSort.SelectedIndex = (lastIndex < comboBoxSort.Items.Count) ? lastIndex : 0;
+            lastIndex = comboBoxSort.Items.Cast<ComboBoxItem>().ToList().FindIndex(item => object.Equals(item.Content, lastName));
+            comboBoxSort.SelectedIndex = (lastIndex >= 0) ? lastIndex : 0;
         }
 
         /// <summary>
@@ -620,6 +623,7 @@ namespace Dorlania.CYTETEC.PrintCreator.Search
                System.Drawing.Graphics gra = System.Drawing.Graphics.FromHwnd(hwndSource.Handle);
                float dpiX = gra.DpiX;
                float dpiY = gra.DpiY;
+               gra.Dispose();
                // PointToScreen returns device pixels while Window.Left/Top are in 96-DPI units, so
                // the point is scaled back. Example: at 144 DPI a screen X of 300 becomes 200.
                p.X *= 96f / dpiX;

@@ -55,7 +55,8 @@ namespace Dorlania.CYTETEC.PrintCreator.Search
         private void UserControl_DataContextChanged(object sender, DependencyPropertyChangedEventArgs e)
         {
             // The two type checks are independent; any other DataContext type sets up nothing and
-            // leaves the current state unchanged.
+            // leaves the current state unchanged. The handlers stay on an earlier item, so each
+            // acts only while its item is still this control's DataContext.
             if (DataContext is ItemType)
             {
                 var itemType = DataContext as ItemType;
@@ -65,7 +66,7 @@ namespace Dorlania.CYTETEC.PrintCreator.Search
                     setVisibility(itemType);
                     itemType.PropertyChanged += (s, ev) =>
                     {
-                        if (ev.PropertyName == "IsChecked")
+                        if (ev.PropertyName == "IsChecked" && DataContext == itemType)
                         {
                             setVisibility(itemType);
                         }
@@ -78,7 +79,7 @@ namespace Dorlania.CYTETEC.PrintCreator.Search
                         {
                             subType.PropertyChanged += (s, ev) =>
                             {
-                                if (ev.PropertyName == "IsChecked")
+                                if (ev.PropertyName == "IsChecked" && DataContext == itemType)
                                 {
                                     // The whole Children collection is re-counted on each change,
                                     // so the option follows the current state of every child.
@@ -106,7 +107,7 @@ namespace Dorlania.CYTETEC.PrintCreator.Search
                     // as well as on later check changes.
                     searchItem.PropertyChanged += (s, ev) =>
                     {
-                        if (ev.PropertyName == "IsChecked")
+                        if (ev.PropertyName == "IsChecked" && DataContext == searchItem)
                         {
                             setVisibility(searchItem);
                         }
@@ -117,7 +118,7 @@ namespace Dorlania.CYTETEC.PrintCreator.Search
                         {
                             child.PropertyChanged += (s, ev) =>
                             {
-                                if (ev.PropertyName == "IsChecked")
+                                if (ev.PropertyName == "IsChecked" && DataContext == searchItem)
                                 {
                                     setEnableSearchTypeDisplay(searchItem.Children);
                                 }

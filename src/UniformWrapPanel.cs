@@ -22,11 +22,10 @@ namespace Dorlania.CYTETEC.PrintCreator.Search
 
         private static void IsAutoUniformChanged(DependencyObject sender, DependencyPropertyChangedEventArgs e)
         {
-            // A flag change only invalidates the visual. The new value is applied at the next
-            // measure pass.
+            // A flag change invalidates the measure, so the item sizes are recomputed at once.
             if (sender is UniformWrapPanel)
             {
-                ((UniformWrapPanel)sender).InvalidateVisual();
+                ((UniformWrapPanel)sender).InvalidateMeasure();
             }
         }
 
@@ -47,7 +46,7 @@ namespace Dorlania.CYTETEC.PrintCreator.Search
         {
             if (sender is UniformWrapPanel)
             {
-                ((UniformWrapPanel)sender).InvalidateVisual();
+                ((UniformWrapPanel)sender).InvalidateMeasure();
             }
         }
 
@@ -68,7 +67,7 @@ namespace Dorlania.CYTETEC.PrintCreator.Search
         {
             if (sender is UniformWrapPanel)
             {
-                ((UniformWrapPanel)sender).InvalidateVisual();
+                ((UniformWrapPanel)sender).InvalidateMeasure();
             }
         }
 
@@ -81,7 +80,10 @@ namespace Dorlania.CYTETEC.PrintCreator.Search
         {
             // Only the dimension along the wrap direction is made uniform. Horizontal panels use
             // the widest child and vertical panels use the tallest. The other dimension is left to
-            // the WrapPanel.
+            // the WrapPanel. A size set by an earlier pass goes back to automatic first, so turning
+            // uniform sizing off or switching orientation or flag frees the children again.
+            ItemWidth = double.NaN;
+            ItemHeight = double.NaN;
             if (this.Children.Count > 0 && IsAutoUniform)
             {
                 if (Orientation == System.Windows.Controls.Orientation.Horizontal)
