@@ -279,11 +279,8 @@ namespace Dorlania.CYTETEC.PrintCreator.Search
 			}
 			else
 			{
-				// Without restore, the method defaults to Detail, and the target tab is shown until
-				// a target is moved to.
+				// Without restore, the method defaults to Detail.
 				searchInit.LastSearchWay = SearchInit.WayType.Detail;
-				//検索対象選択画面表示
-				this.radioButtonSelectTarget.IsChecked = true;
 			}
 
 			//前検索問題ウインドウのボタンが押された時
@@ -328,6 +325,13 @@ namespace Dorlania.CYTETEC.PrintCreator.Search
 				if (this.MainWindowLoaded != null)
 				{
 					this.MainWindowLoaded(sender, e);
+				}
+				// Without restore, the page is the one the caller moves to on load; when none was
+				// placed (or a restored target's page could not be built), the target tab is shown.
+				if (this.frameSearchMain.Child == null)
+				{
+					//検索対象選択画面表示
+					this.radioButtonSelectTarget.IsChecked = true;
 				}
 			};
 
