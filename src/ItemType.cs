@@ -357,7 +357,7 @@ namespace Dorlania.CYTETEC.PrintCreator.Search
                 if (Element == null) continue;
 
                 //自身の子要素を調査する
-                var items = Descendants().Where(item => item.Element != null
+                var items = Descendants()?.Where(item => item.Element != null
                                 && ProblemTypeCreatorTool.GetChangeItemIDs(changer, className, typeID, (string)item.Element.Attribute("id")).Where(
                                 changeID => string.Equals(changeID, (string)itemElement.Attribute("id"))).Any());
 

@@ -454,16 +454,21 @@ namespace Dorlania.CYTETEC.PrintCreator.Search
                         {
                             if (parentTypeElements != null)
                             {
+                                // Every candidate parent scans the same child lines from childNo,
+                                // and all of them end at the same line.
+                                int childNo = i;
+                                bool childEnded = false;
                                 foreach (var parentTypeElement in parentTypeElements)
                                 {
                                     //子階層に、自身の親がいる場合はそのままさらに下に続ける
                                     //自身の親は複数の場合があるので全パターンを調べるが、
                                     //本来はどこに所属するかはっきりさせておくべきだった
-                                    if (this.convertContentLines(contentLines, i, contentLevel, parentTypeElement, out i))
-                                    {
-                                        endNo = i;
-                                        return true;
-                                    }
+                                    childEnded |= this.convertContentLines(contentLines, childNo, contentLevel, parentTypeElement, out i);
+                                }
+                                if (childEnded)
+                                {
+                                    endNo = i;
+                                    return true;
                                 }
                                 // Unmatched children are discarded, and the parent's IDs are not
                                 // recorded afterwards.
@@ -495,6 +500,8 @@ namespace Dorlania.CYTETEC.PrintCreator.Search
                 }
                 endNo = i;
             }
+            // The lines ran out, so the pending match is recorded here too.
+            this.setID(parentTypeElements, ref contentIDs);
             return true;
         }
 

@@ -477,10 +477,10 @@ namespace Dorlania.CYTETEC.PrintCreator.Search
                 {
                     this.informations = value;
                     // The setter stamps this problem's Author and OriginalAuthor onto every
-                    // detail, so the collection must not be null here. The incoming details are
+                    // detail; null clears the details. The incoming details are
                     // changed in place, and this applies even when they also belong to another
                     // problem.
-                    foreach (var detail in this.informations)
+                    foreach (var detail in this.informations ?? Enumerable.Empty<ProblemInfoDetail>())
                     {
                         detail.Author = this.Author;
                         detail.OriginalAuthor = this.OriginalAuthor;
@@ -913,9 +913,9 @@ namespace Dorlania.CYTETEC.PrintCreator.Search
 
             if (components != null)
             {
-                // Reads only the first detail. First() throws if Informations is empty, because
-                // only null is guarded above.
-                var conditionItems = this.Informations.First().Element.Elements("items").Where(c => (string)c.Attribute("class") == "component");
+                // Reads only the first detail. With no detail conditionItems is null, and
+                // getRank gives 0 for each component.
+                var conditionItems = this.Informations.FirstOrDefault()?.Element.Elements("items").Where(c => (string)c.Attribute("class") == "component");
                 foreach (ItemType component in components)
                 {
                     // Appends one rank per component, and then per target below, in the order the
@@ -928,7 +928,7 @@ namespace Dorlania.CYTETEC.PrintCreator.Search
 
             if (targets != null)
             {
-                var conditionItems = this.Informations.First().Element.Elements("items").Where(c => (string)c.Attribute("class") == "target");
+                var conditionItems = this.Informations.FirstOrDefault()?.Element.Elements("items").Where(c => (string)c.Attribute("class") == "target");
                 foreach (ItemType target in targets)
                 {
                     this.ForSortConditions.Add(this.getRank(target, conditionItems));

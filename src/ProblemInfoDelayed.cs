@@ -84,7 +84,7 @@ namespace Dorlania.CYTETEC.PrintCreator.Search
             // 特に設定されていなくても、問題条件の指定は共通条件になるので、
             // 共通条件を入れておかないとおかしくなってしまう。
 
-            XElement itemsElement = sourceElement.Elements("items").FirstOrDefault();
+            XElement itemsElement = sourceElement?.Elements("items").FirstOrDefault();
             if (itemsElement == null)
             {
                 return;
@@ -115,14 +115,12 @@ namespace Dorlania.CYTETEC.PrintCreator.Search
             get
             {
                 // Informations is built once on first read. Assigning null through the setter
-                // forces a rebuild on the next read.
-                if (base.Informations == null)
+                // forces a rebuild on the next read. getInformations returns null while the
+                // condition or source is missing; then nothing is cached and null is returned.
+                if (base.Informations == null && getInformations() != null)
                 {
                     base.Informations = new ObservableCollection<ProblemInfoDetail>();
 
-                    // getInformations returns null when the problem XML cannot be built, for
-                    // example when the condition or source is missing, and foreach over null
-                    // throws.
                     foreach (XElement sourceElem in getInformations())
                     {
                         ProblemInfoDetail informationDetail = new ProblemInfoDetail();

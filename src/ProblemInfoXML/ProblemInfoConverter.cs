@@ -237,9 +237,8 @@ namespace Dorlania.CYTETEC.PrintCreator.Search.ProblemInfoXML
 						// Each converted code gets a trailing ';', e.g. A and B become "A;B;".
 						changedValue = changedValue + item + ";";
 					}
-					// Replace acts on the whole line, so the same text appearing in a later column
-					// is replaced too.
-					line = line.Replace(typeID, changedValue);
+					// Only the first column is replaced; the same text in a later column stays.
+					line = changedValue + line.Substring(typeID.Length);
 				}
 			}
 

@@ -133,6 +133,7 @@ namespace Dorlania.CYTETEC.PrintCreator.Search.ProblemInfoXML
 				if (!string.IsNullOrWhiteSpace(fileName))
 				{
 					XElement buckup = new XElement("buckup", new XAttribute("file", fileName));
+					problem.Add(buckup);
 				}
 			}
 		}
