@@ -59,7 +59,8 @@ namespace Dorlania.CYTETEC.PrintCreator.Search.Tests
         [Fact]
         public void SearchResultBecomesListRankedByComponent()
         {
-            ObservableCollection<ProblemInfo> problems = getProblems(SampleTarget.LoadConditions(), out CreateProblems createProblems);
+            XDocument doc = SampleTarget.LoadConditions();
+            ObservableCollection<ProblemInfo> problems = getProblems(doc, out CreateProblems createProblems);
 
             Assert.Equal("Q0001.SDW,Q0002.SDW,Q0003.SDW", fileNames(problems));
             Assert.Equal(new[] { "二次方程式の解の公式", "連立方程式の文章題", "判別式と一次関数のグラフ" }, problems.Select(problem => problem.Title));
@@ -68,6 +69,29 @@ namespace Dorlania.CYTETEC.PrintCreator.Search.Tests
             Assert.Equal(new[] { "問題種別" }, createProblems.ConditionCollection.Select(type => type.Name));
             Assert.Equal(new[] { 1, 2, 2 }, problems.Select(problem => problem.ForSortConditions.Single()));
             Assert.Equal(new[] { "基本問題", "応用問題", "応用問題" }, problems.Select(problem => problem.ProblemType));
+
+            // A clone of a problem without details ranks 0 on each condition.
+            ProblemInfo clone = new ProblemInfo().Clone(null, new ObservableCollection<ProblemInfo>());
+            clone.SetConditionRanking(ItemTypeCollection.CreateItemTypeCollection(doc.Root, ItemTypeCollection.ItemsClassName.component).Types,
+                ItemTypeCollection.CreateItemTypeCollection(doc.Root, ItemTypeCollection.ItemsClassName.target).Types);
+            Assert.Equal(new[] { 0 }, clone.ForSortConditions);
+        }
+
+        [Fact]
+        public void DelayedProblemBuildsItsDetailsOnceItHasConditionAndSource()
+        {
+            XDocument doc = SampleTarget.LoadConditions();
+            ProblemInfo listed = getProblems(doc, out _)[0];
+
+            // Read before ProblemInfoDelayedFactory.CreateProblemInfo sets the condition and the source (Init adds it to the list first).
+            var problem = new ProblemInfoDelayed();
+            Assert.Null(problem.Informations);
+            problem.ConditionXmlData = doc.Root;
+            problem.SourceElement = ((ProblemInfoDelayed)listed).SourceElement;
+            Assert.Equal(listed.Informations.Select(detail => detail.Element.ToString()), problem.Informations.Select(detail => detail.Element.ToString()));
+
+            problem.SourceElement = null;
+            Assert.Null(problem.SourceElement);
         }
 
         [Theory]
@@ -109,6 +133,18 @@ namespace Dorlania.CYTETEC.PrintCreator.Search.Tests
             XElement noID = new XElement(problem.Informations[0].Element);
             noID.SetAttributeValue("id", null);
             Assert.Equal(doc.ToString(), Copier.CopySelection(SampleTarget.LoadConditions(), new SameThemeSelectInfo(noID, null)).ToString());
+        }
+
+        [Fact]
+        public void TypeWithoutItemsTakesNoConditionFromAProblem()
+        {
+            XDocument doc = SampleTarget.LoadConditions();
+            var type = new ItemType { Element = XElement.Parse("<type id='1' name='単元'/>") };
+
+            // ItemTypeCollection.SetConditionToType hands each type of a problem's information to its ItemType.
+            type.SetConditionToChildren(XElement.Parse("<type id='1'><item id='11'/></type>"), SampleTarget.Changer(doc.Root), "content", "1");
+
+            Assert.Equal(true, type.IsChecked);
         }
 
         [Fact]

@@ -6,6 +6,7 @@ using System.Reflection;
 using System.Xml.Linq;
 using Dorlania.CYTETEC.PrintCreator.Search.DatabaseEngine;
 using Dorlania.CYTETEC.PrintCreator.Search.DataReader;
+using Dorlania.CYTETEC.PrintCreator.Search.ProblemInfoXML;
 using Xunit;
 
 namespace Dorlania.CYTETEC.PrintCreator.Search.Tests
@@ -88,6 +89,10 @@ namespace Dorlania.CYTETEC.PrintCreator.Search.Tests
             Assert.Equal(new[] { "11" }, copy.OriginalConditionXmlData.Descendants("item").Select(item => (string)item.Attribute("id")));
             ProblemInfoDetail detail = copy.Informations.Single();
             Assert.Equal(("DB1", "normal", "山田"), (detail.ID, detail.SearchType, detail.Author));
+
+            // A string that can't be read clears what the problem held.
+            copy.SetInformationXmlData(string.Empty);
+            Assert.Equal((null, null), (copy.SearchMethod, copy.Informations));
         }
 
         [Fact]
@@ -103,6 +108,24 @@ namespace Dorlania.CYTETEC.PrintCreator.Search.Tests
             Assert.Equal("サンプル問題集", (string)information.Attribute("name"));
             Assert.Equal(new[] { "方程式", "二次方程式", "教科書" }, information.Descendants("item").Select(item => (string)item.Attribute("name")));
             Assert.Equal("出典3", (string)information.Descendants("type").Single().Attribute("name"));
+        }
+
+        [Fact]
+        public void OldProblemRecordKeepsItsBackupFiles()
+        {
+            // ProblemInfoConverter.createProblemInfo's creator for one record of an old problem list (ImportUDB's _mzikkatu.txt);
+            // the converter itself holds a Target, which can't load under Mono.
+            var creator = new ProblemXMLCreator
+            {
+                Template = new XElement("problem"),
+                IdFinder = new TypeIdFinder(Path.Combine(GlobalMethod.CYTETECDataPath, SampleTarget.DB1, "search_info.xml")),
+                Text = "1\t\t\t\t\t\t二次方程式\tU0000042.SDW\t山田\t\tU0000042_1.SDW\tU0000042_2.SDW"
+            };
+
+            XElement problem = creator.CreateXML();
+
+            Assert.Equal(("U0000042.SDW", "山田"), ((string)problem.Attribute("filepath"), (string)problem.Attribute("author")));
+            Assert.Equal(new[] { "U0000042_1.SDW", "U0000042_2.SDW" }, problem.Elements("buckup").Select(backup => (string)backup.Attribute("file")));
         }
 
         [Fact]
