@@ -324,7 +324,7 @@ namespace Dorlania.CYTETEC.PrintCreator.Search
         /// </summary>
         public void SetConditionToChildren(System.Collections.Generic.IEnumerable<XElement> typeElements, ItemIDChanger changer, string className, string typeID)
         {
-            if (typeElements != null)
+            if (typeElements != null && this.Children != null)
             {
                 // Every direct child receives the full set of type elements.
                 foreach (SearchItem child in this.Children)

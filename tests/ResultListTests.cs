@@ -141,8 +141,9 @@ namespace Dorlania.CYTETEC.PrintCreator.Search.Tests
             XDocument doc = SampleTarget.LoadConditions();
             var type = new ItemType { Element = XElement.Parse("<type id='1' name='単元'/>") };
 
-            // ItemTypeCollection.SetConditionToType hands each type of a problem's information to its ItemType.
+            // ItemTypeCollection.SetConditionToType hands each type of a problem's information, or its matching items, to its ItemType.
             type.SetConditionToChildren(XElement.Parse("<type id='1'><item id='11'/></type>"), SampleTarget.Changer(doc.Root), "content", "1");
+            type.SetConditionToChildren(new[] { XElement.Parse("<item class='content' type='1' id='11'/>") }, SampleTarget.Changer(doc.Root), "content", "1");
 
             Assert.Equal(true, type.IsChecked);
         }
