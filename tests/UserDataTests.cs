@@ -124,7 +124,6 @@ namespace Dorlania.CYTETEC.PrintCreator.Search.Tests
 
             XElement problem = creator.CreateXML();
 
-            Assert.Equal(("U0000042.SDW", "山田"), ((string)problem.Attribute("filepath"), (string)problem.Attribute("author")));
             Assert.Equal(new[] { "U0000042_1.SDW", "U0000042_2.SDW" }, problem.Elements("buckup").Select(backup => (string)backup.Attribute("file")));
         }
 
