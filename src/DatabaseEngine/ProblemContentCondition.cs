@@ -28,18 +28,18 @@ namespace Dorlania.CYTETEC.PrintCreator.Search.DatabaseEngine
       this.problemReader.ExtractDataDirectory = Path.Combine(GlobalMethod.CYTETECTempPath, extractDirectoryName);
       if (condition == null)
         return;
-      var xattribute1 = condition.Attribute((XName) "isquestion");
-      isQuestion = xattribute1 != null && string.Equals(xattribute1.Value, "true");
-      var xattribute2 = condition.Attribute((XName) "isexplanation");
-      isExplanation = xattribute2 != null && string.Equals(xattribute2.Value, "true");
+      var isQuestionAttr = condition.Attribute("isquestion");
+      isQuestion = isQuestionAttr != null && string.Equals(isQuestionAttr.Value, "true");
+      var isExplanationAttr = condition.Attribute("isexplanation");
+      isExplanation = isExplanationAttr != null && string.Equals(isExplanationAttr.Value, "true");
       // With neither flag set "true" no child is built, and IsMatch then lets every problem
       // through.
       if (!isQuestion && !isExplanation)
         return;
-      var xelement1 = condition.Element((XName) "freeword");
-      if (xelement1 == null)
+      var freeWord = condition.Element("freeword");
+      if (freeWord == null)
         return;
-      child = new TextAndCondition(TextSearchTool.SplitByWord(xelement1.Value));
+      child = new TextAndCondition(TextSearchTool.SplitByWord(freeWord.Value));
     }
 
     /// <summary>
@@ -54,18 +54,18 @@ namespace Dorlania.CYTETEC.PrintCreator.Search.DatabaseEngine
         return true;
       if (attributes == null)
         return true;
-      var xattribute1 = attributes.FirstOrDefault(attr => attr.Name.ToString().Equals("idxbasepath"));
-      if (xattribute1 == null)
+      var idxBasePathAttr = attributes.FirstOrDefault(attr => attr.Name.ToString().Equals("idxbasepath"));
+      if (idxBasePathAttr == null)
         return true;
-      var xattribute2 = attributes.FirstOrDefault(attr => attr.Name.ToString().Equals("idxpath"));
-      if (xattribute2 == null)
+      var idxPathAttr = attributes.FirstOrDefault(attr => attr.Name.ToString().Equals("idxpath"));
+      if (idxPathAttr == null)
         return true;
-      var xattribute3 = attributes.FirstOrDefault(attr => attr.Name.ToString().Equals("filepath"));
-      if (xattribute3 == null)
+      var filePathAttr = attributes.FirstOrDefault(attr => attr.Name.ToString().Equals("filepath"));
+      if (filePathAttr == null)
         return true;
-      problemReader.IdxBasePath = xattribute1.Value;
-      problemReader.PathName = xattribute2.Value;
-      problemReader.FileName = xattribute3.Value;
+      problemReader.IdxBasePath = idxBasePathAttr.Value;
+      problemReader.PathName = idxPathAttr.Value;
+      problemReader.FileName = filePathAttr.Value;
       // Extraction has to run before QuestionFilePath is read, since that path comes from the
       // extracted files.
       problemReader.Extract();
@@ -78,32 +78,32 @@ namespace Dorlania.CYTETEC.PrintCreator.Search.DatabaseEngine
       // The handler fills QuestionText and ExplanationText in the event args from the extracted
       // question data.
       createText(this, e);
-      var xattrList = new List<XAttribute>();
-      xattrList.Add(new XAttribute((XName) "source", (object) getProblemText(e)));
-      var flag = child.IsMatch(xattrList, elements);
+      var sourceAttributes = new List<XAttribute>();
+      sourceAttributes.Add(new XAttribute("source", getProblemText(e)));
+      var matched = child.IsMatch(sourceAttributes, elements);
       // Extracted files are removed only after the child has searched the text, since the text is
       // built from them.
       problemReader.DeleteExtractedFiles();
-      return flag;
+      return matched;
     }
 
     private string getProblemText(CreateTextEventArgs e)
     {
-      var empty = string.Empty;
+      var text = string.Empty;
       if (e == null)
-        return empty;
+        return text;
       if (isQuestion)
       {
         // When both are searched the texts are joined with a newline, so a word never straddles
         // question and explanation.
         if (isExplanation)
-          empty = e.QuestionText + "\n" + e.ExplanationText;
+          text = e.QuestionText + "\n" + e.ExplanationText;
         else
-          empty = e.QuestionText;
+          text = e.QuestionText;
       }
       else if (isExplanation)
-        empty = e.ExplanationText;
-      return empty;
+        text = e.ExplanationText;
+      return text;
     }
 
     private static string extractDirectoryName = "TextSearch";
