@@ -26,14 +26,14 @@ namespace Dorlania.CYTETEC.PrintCreator.Search.DatabaseEngine
             smallProblemMatchInfo = null;
             if (child == null)
                 return true;
-            var xelement1 = elements.FirstOrDefault(element => element.Name.ToString().Equals("title"));
-            var xelement2 = elements.FirstOrDefault(element => element.Name.ToString().Equals("smallproblems"));
-            var flag = isMatchProblem(xelement1);
+            var title = elements.FirstOrDefault(element => element.Name.ToString().Equals("title"));
+            var smallProblems = elements.FirstOrDefault(element => element.Name.ToString().Equals("smallproblems"));
+            var matched = isMatchProblem(title);
             // The problem matches when its own title or the title of one of its sub-problems
             // matches; smallProblemMatchInfo stays null when there are no sub-problems.
-            if (xelement2 != null)
-                flag |= isMatchSmallProblems(xelement2.Elements(), out smallProblemMatchInfo);
-            return flag;
+            if (smallProblems != null)
+                matched |= isMatchSmallProblems(smallProblems.Elements(), out smallProblemMatchInfo);
+            return matched;
         }
 
         public string SearchType => "normal";
@@ -45,11 +45,11 @@ namespace Dorlania.CYTETEC.PrintCreator.Search.DatabaseEngine
             // A problem or sub-problem without a title never matches.
             if (problemTitle == null)
                 return false;
-            var xattrList = new List<XAttribute>();
-            xattrList.Add(new XAttribute("source", problemTitle.Value));
+            var sourceAttributes = new List<XAttribute>();
+            sourceAttributes.Add(new XAttribute("source", problemTitle.Value));
             // The title is passed as a "source" attribute, the same form ProblemContentCondition
             // uses for question text.
-            return child.IsMatch(xattrList, (IEnumerable<XElement>)null);
+            return child.IsMatch(sourceAttributes, null);
         }
 
         private bool isMatchSmallProblems(IEnumerable<XElement> elements, out bool[] smallProblemMatchInfo)
@@ -57,12 +57,12 @@ namespace Dorlania.CYTETEC.PrintCreator.Search.DatabaseEngine
             smallProblemMatchInfo = null;
             if (child == null)
                 return true;
-            var source =
+            var titles =
                 elements.Select(smallProblem => smallProblem.Element("title"));
-            var flagArray = source.Select(problemTitle => isMatchProblem(problemTitle)).ToArray();
+            var matches = titles.Select(problemTitle => isMatchProblem(problemTitle)).ToArray();
             // The per-sub-problem result goes back to the caller as smallProblemMatchInfo.
-            smallProblemMatchInfo = flagArray;
-            return flagArray.Any(matched => matched);
+            smallProblemMatchInfo = matches;
+            return matches.Any(matched => matched);
         }
     }
 }
