@@ -19,16 +19,16 @@ namespace Dorlania.CYTETEC.PrintCreator.Search.DatabaseEngine
                 return;
             // The word lives at freewords/information/freeword; any missing step leaves child
             // null, and IsMatch then matches everything.
-            var xelement1 = condition.Element("freewords");
-            if (xelement1 == null)
+            var freeWords = condition.Element("freewords");
+            if (freeWords == null)
                 return;
-            var xelement2 = xelement1.Element("information");
-            if (xelement2 == null)
+            var information = freeWords.Element("information");
+            if (information == null)
                 return;
-            var xelement3 = xelement2.Element("freeword");
-            if (xelement3 == null)
+            var freeWord = information.Element("freeword");
+            if (freeWord == null)
                 return;
-            child = new ProblemInfoAndCondition(condition, itemIDChanger, TextSearchTool.SplitByWord(xelement3.Value));
+            child = new ProblemInfoAndCondition(condition, itemIDChanger, TextSearchTool.SplitByWord(freeWord.Value));
         }
 
         public bool IsMatch(IEnumerable<XAttribute> attributes, IEnumerable<XElement> elements,
@@ -37,22 +37,22 @@ namespace Dorlania.CYTETEC.PrintCreator.Search.DatabaseEngine
             smallProblemMatchInfo = null;
             if (child == null)
                 return true;
-            var xelement1 = elements.FirstOrDefault(element => element.Name.ToString().Equals("items"));
+            var items = elements.FirstOrDefault(element => element.Name.ToString().Equals("items"));
             // A problem without an items element never matches, even if it has remarks.
-            if (xelement1 == null)
+            if (items == null)
                 return false;
-            var xelement2 =
+            var remarks =
                 elements.FirstOrDefault(element => element.Name.ToString().Equals("remarks"));
             // Union drops duplicate elements, so an element in both lists is checked once.
-            var conditions = xelement2 == null
-                ? xelement1.Elements()
-                : xelement1.Elements().Union(xelement2.Elements());
-            var xelement3 =
+            var conditions = remarks == null
+                ? items.Elements()
+                : items.Elements().Union(remarks.Elements());
+            var smallProblems =
                 elements.FirstOrDefault(element => element.Name.ToString().Equals("smallproblems"));
             // With no sub-problems the problem's own items and remarks decide the result.
-            return xelement3 == null
-                ? xelement1 == null || isMatchProblem(attributes, conditions)
-                : isMatchSmallProblems(attributes, xelement3.Elements(), out smallProblemMatchInfo, conditions);
+            return smallProblems == null
+                ? items == null || isMatchProblem(attributes, conditions)
+                : isMatchSmallProblems(attributes, smallProblems.Elements(), out smallProblemMatchInfo, conditions);
         }
 
         public string SearchType => "normal";
@@ -67,7 +67,7 @@ namespace Dorlania.CYTETEC.PrintCreator.Search.DatabaseEngine
         private bool isMatchSmallProblems(IEnumerable<XAttribute> attributes, IEnumerable<XElement> elements,
             out bool[] smallProblemMatchInfo, IEnumerable<XElement> bigProblemConditions)
         {
-            var source =
+            var smallProblemConditions =
                 elements.Select(smallProblem => new
                 {
                     smallProblem = smallProblem,
@@ -82,12 +82,12 @@ namespace Dorlania.CYTETEC.PrintCreator.Search.DatabaseEngine
                         : remarksInfo.itemsInfo.items.Elements().Union(remarksInfo.remarks.Elements()));
             // Each sub-problem is checked against its own items and remarks plus those of the
             // parent problem, so parent-level entries count for every sub-problem.
-            var flagArray = source.Select(conditions => isMatchProblem(attributes,
+            var matches = smallProblemConditions.Select(conditions => isMatchProblem(attributes,
                     bigProblemConditions == null ? conditions : bigProblemConditions.Union(conditions)))
                 .ToArray();
             // Which sub-problems matched goes back to the caller as smallProblemMatchInfo.
-            smallProblemMatchInfo = flagArray;
-            return flagArray.Any(matched => matched);
+            smallProblemMatchInfo = matches;
+            return matches.Any(matched => matched);
         }
     }
 }
