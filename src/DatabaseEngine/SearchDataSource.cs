@@ -37,7 +37,7 @@ namespace Dorlania.CYTETEC.PrintCreator.Search.DatabaseEngine
         /// </summary>
         public void SetProblemCount()
         {
-            var num1 = 0;
+            var availableCount = 0;
             if (this.data == null)
             {
                 this.problemCount = 0;
@@ -56,9 +56,9 @@ namespace Dorlania.CYTETEC.PrintCreator.Search.DatabaseEngine
                             while (!reader.EOF)
                                 if (reader.NodeType == XmlNodeType.Element && reader.Name.Equals("problem"))
                                 {
-                                    if (XNode.ReadFrom(reader) is XElement xelement1 &&
-                                        SearchEngineTool.IsAvailableProblem(xelement1))
-                                        ++num1;
+                                    if (XNode.ReadFrom(reader) is XElement problem &&
+                                        SearchEngineTool.IsAvailableProblem(problem))
+                                        ++availableCount;
                                 }
                                 else
                                     reader.Read();
@@ -66,7 +66,7 @@ namespace Dorlania.CYTETEC.PrintCreator.Search.DatabaseEngine
                     }
                 }
 
-                this.problemCount = num1;
+                this.problemCount = availableCount;
             }
         }
 
@@ -76,9 +76,9 @@ namespace Dorlania.CYTETEC.PrintCreator.Search.DatabaseEngine
         /// </summary>
         public IEnumerator<XElement> GetEnumerator()
         {
-            var problemCount = 0;
+            var count = 0;
             var reportProcessInterval = SearchEngineTool.GetReportProcessInterval(this.problemCount);
-            var num1 = 0;
+            var reportProcessCount = 0;
             if (this.data == null)
                 yield break;
             foreach (var element in this.data.Elements())
@@ -99,14 +99,14 @@ namespace Dorlania.CYTETEC.PrintCreator.Search.DatabaseEngine
                                 if (this.worker != null && this.problemCount > 0)
                                 {
                                     var percentProgress =
-                                        Math.Min(100.0 * (double)++problemCount / (double)this.problemCount,
+                                        Math.Min(100.0 * ++count / this.problemCount,
                                             100.0);
                                     // Progress is reported once every reportProcessInterval
                                     // problems, not once per problem.
-                                    if (++num1 >= reportProcessInterval)
+                                    if (++reportProcessCount >= reportProcessInterval)
                                     {
                                         this.worker.ReportProgress((int)percentProgress, percentProgress);
-                                        num1 = 0;
+                                        reportProcessCount = 0;
                                         // The short sleep yields the thread so progress reported
                                         // from the worker can be handled.
                                         Thread.Sleep(1);
@@ -116,14 +116,14 @@ namespace Dorlania.CYTETEC.PrintCreator.Search.DatabaseEngine
                                 // ReadFrom moves the reader past the element, so the loop goes on
                                 // from the node after this problem without a Read.
                                 var problemNode = XNode.ReadFrom(reader) as XElement;
-                                var xattribute1 = element.Attribute("idxbasepath");
-                                if (xattribute1 != null)
-                                    problemNode.SetAttributeValue("idxbasepath", xattribute1.Value);
+                                var idxBasePathAttr = element.Attribute("idxbasepath");
+                                if (idxBasePathAttr != null)
+                                    problemNode.SetAttributeValue("idxbasepath", idxBasePathAttr.Value);
                                 // udb is always set from the current source; setting null removes
                                 // it, so no problem keeps a value from elsewhere.
-                                var xattribute2 = element.Attribute("udb");
-                                if (xattribute2 != null)
-                                    problemNode.SetAttributeValue("udb", xattribute2.Value);
+                                var udbAttr = element.Attribute("udb");
+                                if (udbAttr != null)
+                                    problemNode.SetAttributeValue("udb", udbAttr.Value);
                                 else
                                     problemNode.SetAttributeValue("udb", null);
                                 yield return problemNode;
