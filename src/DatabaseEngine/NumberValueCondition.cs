@@ -15,14 +15,14 @@ namespace Dorlania.CYTETEC.PrintCreator.Search.DatabaseEngine {
                 return;
             }
             // Ranges of digits with an optional single letter go to DigitValueCondition.
-            var regex = new Regex(@"^(\d+[A-Za-z]?)?(-(\d+[A-Za-z]?)?)?$");
-            if (regex.IsMatch(number)) {
+            var digitRegex = new Regex(@"^(\d+[A-Za-z]?)?(-(\d+[A-Za-z]?)?)?$");
+            if (digitRegex.IsMatch(number)) {
                 this.child = new DigitValueCondition(number);
                 return;
             }
             // Letter-only ranges must keep one case on both sides, so "a-B" is rejected.
-            var regex2 = new Regex(@"^([a-z]?(-[a-z]?)?|[A-Z]?(-[A-Z]?)?)$");
-            if (regex2.IsMatch(number)) {
+            var alphabetRegex = new Regex(@"^([a-z]?(-[a-z]?)?|[A-Z]?(-[A-Z]?)?)$");
+            if (alphabetRegex.IsMatch(number)) {
                 this.child = new AlphabetValueCondition(number);
                 return;
             }
