@@ -37,7 +37,7 @@ namespace Dorlania.CYTETEC.PrintCreator.Search.DatabaseEngine
             {
                 // Finds the first node in the type tree whose id equals the selector id. The
                 // matching then covers that node and every id under it.
-                XElement test = itemType.Descendants()
+                XElement selectedItem = itemType.Descendants()
                 .Select(item => new
                 {
                     item = item,
@@ -47,9 +47,9 @@ namespace Dorlania.CYTETEC.PrintCreator.Search.DatabaseEngine
                 .Select(c => c.item)
                 .FirstOrDefault();
 
-                if (test != null)
+                if (selectedItem != null)
                 {
-                    idAttributes = test
+                    idAttributes = selectedItem
                     .DescendantsAndSelf()
                     .Select(item => new
                     {

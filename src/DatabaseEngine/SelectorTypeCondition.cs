@@ -43,7 +43,7 @@ namespace Dorlania.CYTETEC.PrintCreator.Search.DatabaseEngine
 
             // Looks up the type's id tree by the same id, so the selected option can include the
             // ids nested under it.
-            XElement child = items.Descendants("type")
+            XElement type = items.Descendants("type")
                 .Select(item => new
                 {
                     item = item,
@@ -53,7 +53,7 @@ namespace Dorlania.CYTETEC.PrintCreator.Search.DatabaseEngine
                 .Select(c => c.item)
                 .FirstOrDefault();
 
-            this.child = new SelectorCondition(selection, child);
+            this.child = new SelectorCondition(selection, type);
         }
 
         public bool IsMatch(IEnumerable<XAttribute> attributes, IEnumerable<XElement> elements)
