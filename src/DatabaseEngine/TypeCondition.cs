@@ -68,7 +68,7 @@ namespace Dorlania.CYTETEC.PrintCreator.Search.DatabaseEngine
             // Only the exact, case-sensitive value "and" selects AND. "or", any other value or a
             // missing attribute gives OR.
             string type = (string)condition.Attribute("searchtype");
-            return string.Equals(type, "and") ? true : string.Equals(type, "or") ? false : false;
+            return string.Equals(type, "and");
         }
     }
 }
