@@ -68,8 +68,7 @@ namespace Dorlania.CYTETEC.PrintCreator.Search.DatabaseEngine {
                                     select new { element, attr = element.Attribute("number") })
                          where c.attr != null && contains(c.attr.Value)
                          select c.element;
-            bool result = target.Any();
-            return result;
+            return target.Any();
         }
 
         private bool contains(string numberStr) {
@@ -92,13 +91,13 @@ namespace Dorlania.CYTETEC.PrintCreator.Search.DatabaseEngine {
             if (!int.TryParse(m.Groups[1].Value, out number)) {
                 return -1;
             }
-            int sep = 0;
+            int letterOffset = 0;
             if (!string.IsNullOrEmpty(m.Groups[2].Value)) {
                 // Lower-case letters give offsets past the upper-case range ('a' becomes 33), so
                 // "5a" and "5A" differ.
-                sep = m.Groups[2].Value[0] - 'A' + 1;
+                letterOffset = m.Groups[2].Value[0] - 'A' + 1;
             }
-            return (number * 100) + sep;
+            return (number * 100) + letterOffset;
         }
     }
 }

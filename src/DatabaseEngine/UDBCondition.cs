@@ -29,8 +29,7 @@ namespace Dorlania.CYTETEC.PrintCreator.Search.DatabaseEngine {
 			string udbAttributeValue = attributes.Where(attribute => string.Equals(attribute.Name.ToString(), "udb")).Select(attribute => attribute.Value).FirstOrDefault();
 			// Only the exact value "true" marks a user-added problem; any other or missing value
 			// counts as stock.
-			bool result = string.Equals(udbAttributeValue, "true") ? this.udbProblemSelected : this.dbProblemSelected;
-			return result;
+			return string.Equals(udbAttributeValue, "true") ? this.udbProblemSelected : this.dbProblemSelected;
 		}
 
 		private bool isItemSelected(XElement condition, string id) {
@@ -43,8 +42,7 @@ namespace Dorlania.CYTETEC.PrintCreator.Search.DatabaseEngine {
 			}
 			// The cast to bool throws if a matching element lacks a select attribute or holds a
 			// non-boolean value; no matching element gives false.
-			bool selected = subConditions.Where(subCondition => string.Equals((string)subCondition.Attribute("id"), id)).Select(subCondition => (bool)subCondition.Attribute("select")).FirstOrDefault();
-			return selected;
+			return subConditions.Where(subCondition => string.Equals((string)subCondition.Attribute("id"), id)).Select(subCondition => (bool)subCondition.Attribute("select")).FirstOrDefault();
 		}
 	}
 }
