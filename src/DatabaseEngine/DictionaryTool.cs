@@ -8,17 +8,17 @@ namespace Dorlania.CYTETEC.PrintCreator.Search.DatabaseEngine
         /// <summary>
         /// Example: "C:\data\item.xml" gives "ITEM". Null or empty input comes back unchanged.
         /// </summary>
-        public static string GetDictionaryKey(string str)
+        public static string GetDictionaryKey(string path)
         {
-            if (string.IsNullOrEmpty(str))
+            if (string.IsNullOrEmpty(path))
             {
-                return str;
+                return path;
             }
-            string path;
+            string fileName;
 
             try
             {
-                path = Path.GetFileNameWithoutExtension(str);
+                fileName = Path.GetFileNameWithoutExtension(path);
             }
             catch (Exception)
             {
@@ -26,12 +26,12 @@ namespace Dorlania.CYTETEC.PrintCreator.Search.DatabaseEngine
                 return null;
             }
 
-            if (string.IsNullOrEmpty(path))
+            if (string.IsNullOrEmpty(fileName))
             {
-                return path;
+                return fileName;
             }
 
-            return path.ToUpper();
+            return fileName.ToUpper();
         }
     }
 }

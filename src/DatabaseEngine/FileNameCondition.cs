@@ -25,11 +25,11 @@ namespace Dorlania.CYTETEC.PrintCreator.Search.DatabaseEngine
             // A problem without a filepath attribute yields an empty key and is rejected below.
             var filePath = (target == null) ? string.Empty : target.Value;
 
-            var fileName2 = DictionaryTool.GetDictionaryKey(filePath);
-            if (string.IsNullOrEmpty(fileName2)) return false;
+            var problemFileName = DictionaryTool.GetDictionaryKey(filePath);
+            if (string.IsNullOrEmpty(problemFileName)) return false;
 
             // Keys must be exactly equal after normalization.
-            return string.Equals(fileName, fileName2);
+            return string.Equals(fileName, problemFileName);
         }
         
         public string SearchType
