@@ -15,7 +15,7 @@ namespace Dorlania.CYTETEC.PrintCreator.Search.DatabaseEngine
         private string relatedMode;
         private string filePath;
         private RelationInfo[] header;
-        private const string startTablleDataString = "[StartTableData]";
+        private const string startTableDataString = "[StartTableData]";
         /// <summary>
         /// Table files are read as Shift_JIS text.
         /// </summary>
@@ -89,7 +89,7 @@ namespace Dorlania.CYTETEC.PrintCreator.Search.DatabaseEngine
                     {
                         // Lines between the ID line and the marker are skipped; the marker line
                         // itself adds nothing.
-                        if (string.Equals(line, startTablleDataString))
+                        if (string.Equals(line, startTableDataString))
                         {
                             tableData = true;
                         }
@@ -138,7 +138,7 @@ namespace Dorlania.CYTETEC.PrintCreator.Search.DatabaseEngine
             tableLine.Header = header;
             tableLine.RelatedType = relatedType;
             tableLine.RelationDic = RelationDic;
-            tableLine.AddToRelationDirectory();
+            tableLine.AddToRelationDictionary();
         }
         private RelationTableLine createRelationTableLine(string line)
         {
@@ -163,7 +163,7 @@ namespace Dorlania.CYTETEC.PrintCreator.Search.DatabaseEngine
             }
             const string splitter = "\t";
             // Tabs are kept as separators even for empty cells, so column positions stay aligned.
-            column = line.Split(splitter.ToCharArray()).Select(column => column).ToArray();
+            column = line.Split(splitter.ToCharArray());
         }
         public string this[int index]
         {
@@ -230,7 +230,7 @@ namespace Dorlania.CYTETEC.PrintCreator.Search.DatabaseEngine
         /// <summary>
         /// 連想配列に書込みを行う
         /// </summary>
-        public abstract void AddToRelationDirectory();
+        public abstract void AddToRelationDictionary();
     }
     /// <summary>
     /// 双方向
@@ -244,7 +244,7 @@ namespace Dorlania.CYTETEC.PrintCreator.Search.DatabaseEngine
         /// <summary>
         /// 連想配列に書込みを行う
         /// </summary>
-        public override void AddToRelationDirectory()
+        public override void AddToRelationDictionary()
         {
             if (RelationDic == null || Header == null)
             {
@@ -254,12 +254,12 @@ namespace Dorlania.CYTETEC.PrintCreator.Search.DatabaseEngine
             // in the row.
             for (int i = 0; i < Header.Length; i++)
             {
-                string[] key = this[i];
-                if (key != null)
+                string[] keyList = this[i];
+                if (keyList != null)
                 {
-                    foreach (string fileName in key)
+                    foreach (string fileName in keyList)
                     {
-                        addOneKeyToRelationDirectory(fileName);
+                        addOneKeyToRelationDictionary(fileName);
                     }
                 }
             }
@@ -268,7 +268,7 @@ namespace Dorlania.CYTETEC.PrintCreator.Search.DatabaseEngine
         /// 連想配列に書込みを行う。列ごとに「;」で区切られたファイル名があれば複数のキーが存在する
         /// </summary>
         /// <param name="key">ファイル名</param>
-        private void addOneKeyToRelationDirectory(string key)
+        private void addOneKeyToRelationDictionary(string key)
         {
             if (RelationDic == null || Header == null)
             {

@@ -14,7 +14,7 @@ namespace Dorlania.CYTETEC.PrintCreator.Search.DatabaseEngine
         /// <summary>
         /// 連想配列に書込みを行う。先頭列のファイル名だけをキーとし、他の列のファイルを関連付ける
         /// </summary>
-        public override void AddToRelationDirectory()
+        public override void AddToRelationDictionary()
         {
             if (RelationDic == null || Header == null || this[0] == null)
             {
