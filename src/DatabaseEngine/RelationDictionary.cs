@@ -75,12 +75,12 @@ namespace Dorlania.CYTETEC.PrintCreator.Search.DatabaseEngine
                         List<RelationInfo> infoList = new List<RelationInfo>();
                         foreach (XElement info in element.Elements())
                         {
-                            RelationInfo info2 = new RelationInfo();
-                            info2.FileName = (string)info.Attribute("filename");
-                            info2.Name = (string)info.Attribute("name");
-                            info2.RelatedType = (string)info.Attribute("relatedtype");
-                            info2.ID = (string)info.Attribute("id");
-                            infoList.Add(info2);
+                            RelationInfo relationInfo = new RelationInfo();
+                            relationInfo.FileName = (string)info.Attribute("filename");
+                            relationInfo.Name = (string)info.Attribute("name");
+                            relationInfo.RelatedType = (string)info.Attribute("relatedtype");
+                            relationInfo.ID = (string)info.Attribute("id");
+                            infoList.Add(relationInfo);
                         }
                         return infoList;
                     }
