@@ -41,9 +41,9 @@ namespace Dorlania.CYTETEC.PrintCreator.Search.DatabaseEngine {
             if (createAllRevision) {
                 addProblemsFromDatabaseAllRevision(database);
             }
-            SearchListFile searchListForProblemsSystem = new SearchListFile(database);
-            searchListForProblemsSystem.ProblemDic = this.dictionary;
-            searchListForProblemsSystem.AddProblems();
+            SearchListFile searchListFile = new SearchListFile(database);
+            searchListFile.ProblemDic = this.dictionary;
+            searchListFile.AddProblems();
         }
 
 
@@ -139,8 +139,7 @@ namespace Dorlania.CYTETEC.PrintCreator.Search.DatabaseEngine {
             if (searchXmlFile == null) {
                 return;
             }
-            var searchListElement = searchXmlFile;
-            this.searchList = searchListElement;
+            this.searchList = searchXmlFile;
         }
 
         public ProblemDictionary ProblemDic { get; set; }
