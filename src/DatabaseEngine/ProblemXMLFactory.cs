@@ -285,19 +285,19 @@ namespace Dorlania.CYTETEC.PrintCreator.Search.DatabaseEngine
             var elementClassAttr = element.Attribute("class");
             string basicClassName = (elementClassAttr is XAttribute elementClass) ? elementClass.Value : null;
             var typeAttr = element.Attribute("type");
-            string itemType2 = (typeAttr is XAttribute type) ? type.Value : null;
+            string elementItemType = (typeAttr is XAttribute type) ? type.Value : null;
             var idAttr = element.Attribute("id");
-            string itemID2 = (idAttr is XAttribute _id) ? _id.Value : null;
+            string elementItemID = (idAttr is XAttribute _id) ? _id.Value : null;
 
             // The element's own id is expanded through the changer, so an item stored under an
             // older id can still match a condition written with a newer one.
             var changeItemIDs = ProblemTypeCreatorTool.GetChangeItemIDs(changer,
-                basicClassName, itemType2, itemID2);
+                basicClassName, elementItemType, elementItemID);
 
             // All three must agree exactly, and a null on both sides compares equal, so a
             // condition with no class matches elements with no class attribute.
             bool matchInformation = string.Equals(className, basicClassName)
-                && string.Equals(itemType, itemType2)
+                && string.Equals(itemType, elementItemType)
                 && changeItemIDs.Any(chnagedIDElement =>
                     string.Equals(itemID, chnagedIDElement));
 
