@@ -484,16 +484,16 @@ namespace Dorlania.CYTETEC.PrintCreator.Search.DatabaseEngine
                 {
                     continue;
                 }
-                string dic = (string)sourceElement.Attribute("directory");
-                if (string.IsNullOrEmpty(dic))
+                string directory = (string)sourceElement.Attribute("directory");
+                if (string.IsNullOrEmpty(directory))
                 {
                     continue;
                 }
-                string dicUpper = dic.ToUpper();
+                string directoryUpper = directory.ToUpper();
                 // HashSet.Add would already ignore the duplicate; the check only skips that call.
-                if (!searchInfoDirectories.Contains(dicUpper))
+                if (!searchInfoDirectories.Contains(directoryUpper))
                 {
-                    searchInfoDirectories.Add(dicUpper);
+                    searchInfoDirectories.Add(directoryUpper);
                 }
             }
         }
