@@ -60,11 +60,11 @@ namespace Dorlania.CYTETEC.PrintCreator.Search.DatabaseEngine
                 //and or 条件ではない（searchtype の異なるグループの ID もすべて必須）
                 andConditions = (andConditions ?? Enumerable.Empty<string>()).Concat(
                     from subCondition in @group
-                     from subCondition2 in subCondition.DescendantsAndSelf()
-                     select new { subCondition, subCondition2 } into c
-                     select new { c, attr = c.subCondition2.Attribute("select") } into c
-                     where c.attr != null && c.attr.Value.Equals("true") && !c.c.subCondition2.HasElements
-                     select c.c.subCondition2.Attribute("id").Value);
+                     from descendant in subCondition.DescendantsAndSelf()
+                     select new { subCondition, descendant } into c
+                     select new { c, attr = c.descendant.Attribute("select") } into c
+                     where c.attr != null && c.attr.Value.Equals("true") && !c.c.descendant.HasElements
+                     select c.c.descendant.Attribute("id").Value);
             }
 
             this.children = children;

@@ -64,13 +64,13 @@ namespace Dorlania.CYTETEC.PrintCreator.Search.DatabaseEngine
                         // are kept, added to those of earlier such groups. Distinct is required
                         // because ToDictionary throws on duplicate keys.
                         orConditions = subConditionAndValue.
-                            SelectMany(subCondition => subCondition.DescendantsAndSelf(), (subCondition, subCondition2) => new { subCondition, subCondition2 }).
-                            Select(c => new { c, attr = ((string)c.subCondition2.Attribute("id")) }).
-                            Where(c => !string.IsNullOrEmpty(c.attr) && string.Equals((string)c.c.subCondition2.Attribute("select"), "true") && !c.c.subCondition2.HasElements).
+                            SelectMany(subCondition => subCondition.DescendantsAndSelf(), (subCondition, descendant) => new { subCondition, descendant }).
+                            Select(c => new { c, attr = ((string)c.descendant.Attribute("id")) }).
+                            Where(c => !string.IsNullOrEmpty(c.attr) && string.Equals((string)c.c.descendant.Attribute("select"), "true") && !c.c.descendant.HasElements).
                             Select(c => c.attr).
                             Concat(orConditions?.Keys ?? Enumerable.Empty<string>()).
                             Distinct().
-                            ToDictionary(subCondition2 => subCondition2);
+                            ToDictionary(id => id);
                         break;
                 }
             }
