@@ -2,7 +2,6 @@ using System;
 using System.ComponentModel;
 using System.Windows.Threading;
 using System.Xml.Linq;
-using Dorlania.CYTETEC.PrintCreator.Search.DatabaseEngine;
 
 namespace Dorlania.CYTETEC.PrintCreator.Search.DatabaseEngine
 {
@@ -160,8 +159,8 @@ namespace Dorlania.CYTETEC.PrintCreator.Search.DatabaseEngine
 
             using (ProblemFileChecker problemChecker = new ProblemFileChecker())
             {
-                // The source receives the worker, presumably so it can report progress and notice
-                // cancellation while being enumerated.
+                // The source receives the worker so it can report progress and notice cancellation
+                // while being enumerated.
                 var searchSource = searchDataFactory.Create(worker);
 
                 searchSource.SetProblemCount();

@@ -1,7 +1,6 @@
 using System;
 using System.Windows.Threading;
 using System.Xml.Linq;
-using Dorlania.CYTETEC.PrintCreator.Search.DatabaseEngine;
 
 namespace Dorlania.CYTETEC.PrintCreator.Search.DatabaseEngine
 {
