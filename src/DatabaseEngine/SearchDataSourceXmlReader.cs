@@ -20,22 +20,22 @@ namespace Dorlania.CYTETEC.PrintCreator.Search.DatabaseEngine
         {
             if (item == null) return;
 
-            XAttribute xa = item.Attribute("directory");
-            if (xa == null) return;
+            XAttribute directoryAttr = item.Attribute("directory");
+            if (directoryAttr == null) return;
 
-            XAttribute trans = item.Attribute("translator");
-            if (trans == null)
+            XAttribute translatorAttr = item.Attribute("translator");
+            if (translatorAttr == null)
             {
-                if (File.Exists((string)xa))
+                if (File.Exists((string)directoryAttr))
                 {
-                    reader = XmlReader.Create((string)xa);
+                    reader = XmlReader.Create((string)directoryAttr);
                 }
                 return;
             }
 
             // With a translator the directory is only checked by the transform itself; a failure
             // shows up as a null Reader.
-            reader = this.translateXMLSource((string)xa, (string)trans);
+            reader = this.translateXMLSource((string)directoryAttr, (string)translatorAttr);
         }
 
         public XmlReader Reader { get { return this.reader; } }
