@@ -298,8 +298,8 @@ namespace Dorlania.CYTETEC.PrintCreator.Search.DatabaseEngine
             // condition with no class matches elements with no class attribute.
             bool matchInformation = string.Equals(className, basicClassName)
                 && string.Equals(itemType, elementItemType)
-                && changeItemIDs.Any(chnagedIDElement =>
-                    string.Equals(itemID, chnagedIDElement));
+                && changeItemIDs.Any(changedID =>
+                    string.Equals(itemID, changedID));
 
             return matchInformation;
         }
