@@ -1281,9 +1281,9 @@ namespace Dorlania.CYTETEC.PrintCreator.Search
 
             // Only "search" elements get idxbasepath. The directory rewrite above applies to every
             // child element.
-            foreach (var serach in searchList.Elements("search"))
+            foreach (var search in searchList.Elements("search"))
             {
-                serach.SetAttributeValue("idxbasepath", basePath);
+                search.SetAttributeValue("idxbasepath", basePath);
             }
 
             // UDBに問題がある場合は、検索リストに入れる
@@ -1320,9 +1320,9 @@ namespace Dorlania.CYTETEC.PrintCreator.Search
                 item.SetAttributeValue("directory", problemInfoPath);
             }
 
-            foreach (var serach in searchList.Elements("search"))
+            foreach (var search in searchList.Elements("search"))
             {
-                serach.SetAttributeValue("idxbasepath", basePath);
+                search.SetAttributeValue("idxbasepath", basePath);
             }
 
             return searchList;
@@ -1365,11 +1365,11 @@ namespace Dorlania.CYTETEC.PrintCreator.Search
                 return;
             }
 
-            var reserch = new XElement("search",
+            var search = new XElement("search",
                                            new XAttribute("directory", problemInfoPath),
                                            new XAttribute("idxbasepath", basePath),
                                            new XAttribute("udb", "true"));
-            data.Add(reserch);
+            data.Add(search);
         }
 
         /// <summary>すべてのDBの検索用ターゲット情報を取得する
