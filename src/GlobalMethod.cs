@@ -1269,8 +1269,8 @@ namespace Dorlania.CYTETEC.PrintCreator.Search
 
             foreach (var item in searchList.Elements())
             {
-                var temp = item.Attribute("directory");
-                var directory = temp == null ? string.Empty : temp.Value;
+                var directoryAttribute = item.Attribute("directory");
+                var directory = directoryAttribute == null ? string.Empty : directoryAttribute.Value;
 
                 // The relative "directory" attribute becomes an absolute problem_info.xml path
                 // under the Data root. Example: "MATH\A" gives "<Data>\MATH\A\problem_info.xml".
@@ -1312,8 +1312,8 @@ namespace Dorlania.CYTETEC.PrintCreator.Search
 
             foreach (var item in searchList.Elements())
             {
-                var temp = item.Attribute("directory");
-                var directory = temp == null ? string.Empty : temp.Value;
+                var directoryAttribute = item.Attribute("directory");
+                var directory = directoryAttribute == null ? string.Empty : directoryAttribute.Value;
 
                 var problemInfoPath = Path.Combine(basePath, directory, "problem_info.xml");
 
