@@ -990,7 +990,7 @@ namespace Dorlania.CYTETEC.PrintCreator.Search
             // NodesBeforeSelf counts every sibling node, including text and comments, not just
             // matching elements. So the index is the position under the parent, not within the
             // elements argument.
-            var indexes = (from el in elements.Cast<XElement>()
+            var indexes = (from el in elements
                            where (string)el.Attribute(attributeName) == attributeValue
                            select el.NodesBeforeSelf().Count());
             // No match gives 0, the same as a match on the first item.
@@ -1406,7 +1406,7 @@ namespace Dorlania.CYTETEC.PrintCreator.Search
             {
                 // Only direct "items" children of root are searched, and the first with a matching
                 // class wins.
-                return (from el in root.Elements("items").Cast<XElement>()
+                return (from el in root.Elements("items")
                         where (string)el.Attribute("class") == className
                             select el).FirstOrDefault();
             }
@@ -1465,9 +1465,7 @@ namespace Dorlania.CYTETEC.PrintCreator.Search
                 return 0;
             }
 
-            int value;
-
-            value = 0;
+            int value = 0;
 
             foreach (string field in fields)
             {
