@@ -148,11 +148,11 @@ namespace Dorlania.CYTETEC.PrintCreator.Search
             ForSortConditions = new ObservableCollection<int>();
             History = new PrintUseHistory();
             // The default author is the company named in the executing assembly's
-            // AssemblyCompanyAttribute. If that attribute is absent, aca is null and the next line
-            // throws.
-            AssemblyCompanyAttribute aca = (AssemblyCompanyAttribute)Attribute.GetCustomAttribute(Assembly.GetExecutingAssembly(), typeof(AssemblyCompanyAttribute));
-            Author = aca.Company;
-            OriginalAuthor = aca.Company;
+            // AssemblyCompanyAttribute. If that attribute is absent, companyAttribute is null and
+            // the next line throws.
+            AssemblyCompanyAttribute companyAttribute = (AssemblyCompanyAttribute)Attribute.GetCustomAttribute(Assembly.GetExecutingAssembly(), typeof(AssemblyCompanyAttribute));
+            Author = companyAttribute.Company;
+            OriginalAuthor = companyAttribute.Company;
             // New problems start enabled. IsChecked starts false rather than null, even though it
             // allows three states.
             IsEnabled = true;
