@@ -1096,10 +1096,10 @@ namespace Dorlania.CYTETEC.PrintCreator.Search
             }
             // A separate counter keeps a failed search from leaving its leaf count in rank. The
             // result therefore stays 0 when no leaf matches.
-            var tmp = 0;
-            if (checkChildrenId(condition.Children, (string)item.Attribute("id"), ref tmp))
+            var leafCount = 0;
+            if (checkChildrenId(condition.Children, (string)item.Attribute("id"), ref leafCount))
             {
-                rank = tmp;
+                rank = leafCount;
             }
             return rank;
         }

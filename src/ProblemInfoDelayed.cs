@@ -421,10 +421,10 @@ namespace Dorlania.CYTETEC.PrintCreator.Search
 
             string conditionItemID = (string)conditionItem.Attribute("id");
 
-            int tempRank = 0;
-            if (checkChildrenId(condition.Children, conditionItemID, ref tempRank))
+            int leafCount = 0;
+            if (checkChildrenId(condition.Children, conditionItemID, ref leafCount))
             {
-                rank = tempRank;
+                rank = leafCount;
             }
 
             return rank;
