@@ -447,8 +447,7 @@ namespace Dorlania.CYTETEC.PrintCreator.Search
                 return null;
             }
 
-            XElement numberItemEle = items.Elements("item").Where(item => !string.IsNullOrEmpty((string)item.Attribute("number"))).FirstOrDefault();
-            return numberItemEle;
+            return items.Elements("item").Where(item => !string.IsNullOrEmpty((string)item.Attribute("number"))).FirstOrDefault();
         }
 
         /// <summary>
@@ -479,9 +478,7 @@ namespace Dorlania.CYTETEC.PrintCreator.Search
                 return null;
             }
 
-            XElement targetInputBox = targetInputBoxes.Elements("inputbox").Where(inputBox => string.Equals((string)inputBox.Element("id"), (string)numberItem.Attribute("id"))).FirstOrDefault();
-
-            return targetInputBox;
+            return targetInputBoxes.Elements("inputbox").Where(inputBox => string.Equals((string)inputBox.Element("id"), (string)numberItem.Attribute("id"))).FirstOrDefault();
         }
 
         /// <summary>
@@ -538,8 +535,7 @@ namespace Dorlania.CYTETEC.PrintCreator.Search
                 return null;
             }
 
-            string targetName = (string)targetItem.Attribute("name");
-            return targetName;
+            return (string)targetItem.Attribute("name");
         }
 
         /// <summary>
@@ -574,8 +570,7 @@ namespace Dorlania.CYTETEC.PrintCreator.Search
                 return null;
             }
 
-            string substituteSource = getItemName(substituteClassName, substituteTypeID);
-            return substituteSource;
+            return getItemName(substituteClassName, substituteTypeID);
         }
 
         /// <summary>
@@ -605,8 +600,7 @@ namespace Dorlania.CYTETEC.PrintCreator.Search
                 titleHeader += " ";
             }
 
-            string s = titleHeader + ProblemType;
-            return s.Trim();
+            return (titleHeader + ProblemType).Trim();
         }
     }
 }
