@@ -549,22 +549,22 @@ namespace Dorlania.CYTETEC.PrintCreator.Search
                 return null;
             }
 
-            XElement targetItems = ConditionXmlData.Elements("items")
+            XElement sourceType = ConditionXmlData.Elements("items")
                 .Where(items => string.Equals((string)items.Attribute("class"), "source"))
                 .Select(items => items.Element("type"))
                 .FirstOrDefault();
-            if (targetItems == null)
+            if (sourceType == null)
             {
                 return null;
             }
 
-            string substituteClassName = (string)targetItems.Attribute("substituteclass");
+            string substituteClassName = (string)sourceType.Attribute("substituteclass");
             if (string.IsNullOrEmpty(substituteClassName))
             {
                 return null;
             }
 
-            string substituteTypeID = (string)targetItems.Attribute("substitutetype");
+            string substituteTypeID = (string)sourceType.Attribute("substitutetype");
             if (string.IsNullOrEmpty(substituteTypeID))
             {
                 return null;
