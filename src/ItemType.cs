@@ -219,19 +219,19 @@ namespace Dorlania.CYTETEC.PrintCreator.Search
             //子要素がすべて未チェックかどうか
             if (children != null)
             {
-                bool? ischeck = true;
+                bool? allUnchecked = true;
 
-                foreach (SearchItem si in children)
+                foreach (SearchItem child in children)
                 {
                     // A child counts as checked when its value is true or null.
-                    if (si.IsChecked != false)
+                    if (child.IsChecked != false)
                     {
-                        ischeck = false;
+                        allUnchecked = false;
                         break;
                     }
                 }
 
-                IsChecked = ischeck;
+                IsChecked = allUnchecked;
             }
         }
         //検索方法 and/or
