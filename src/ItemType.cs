@@ -291,7 +291,7 @@ namespace Dorlania.CYTETEC.PrintCreator.Search
             if (this.Children != null)
             {
                 descendants = this.Children;
-                descendants = this.setChildren(descendants, this.Children);
+                descendants = this.addDescendants(descendants, this.Children);
             }
 
             return descendants;
@@ -301,7 +301,7 @@ namespace Dorlania.CYTETEC.PrintCreator.Search
         /// Adds each child's children and then recurses into them. For a tree A(B(C)), the result
         /// is A, B, C.
         /// </summary>
-        private System.Collections.Generic.IEnumerable<SearchItem> setChildren(System.Collections.Generic.IEnumerable<SearchItem> descendants, ObservableCollection<SearchItem> children)
+        private System.Collections.Generic.IEnumerable<SearchItem> addDescendants(System.Collections.Generic.IEnumerable<SearchItem> descendants, ObservableCollection<SearchItem> children)
         {
             if (descendants == null || children == null)
             {
@@ -312,7 +312,7 @@ namespace Dorlania.CYTETEC.PrintCreator.Search
                 if (item.Children != null)
                 {
                     descendants = descendants.Concat(item.Children);
-                    descendants = this.setChildren(descendants, item.Children);
+                    descendants = this.addDescendants(descendants, item.Children);
                 }
             }
 
