@@ -204,9 +204,7 @@ namespace Dorlania.CYTETEC.PrintCreator.Search
             #region 問題抽出条件を作成
 
             //IDを取得して条件ファイルを作成する
-            string oldInformationString = this.oldInformationString;
-
-            var converter = new ProblemInfoConverter(cdRomId, target, oldInformationString, false);
+            var converter = new ProblemInfoConverter(cdRomId, target, this.oldInformationString, false);
             this.oldInformationElement = converter.GetProblemInfo();
             if (this.oldInformationElement != null)
             {
@@ -283,9 +281,8 @@ namespace Dorlania.CYTETEC.PrintCreator.Search
 
             #region コンテンツ作成
 
-            string registerString = null;
             //開始タグ
-            registerString = contentProblemInformationSectionName;
+            string registerString = contentProblemInformationSectionName;
             registerString += "\n";
 
             XElement contentItemsElement = GlobalMethod.GetItemsElement(informationElement, "content");
