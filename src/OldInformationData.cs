@@ -211,25 +211,25 @@ namespace Dorlania.CYTETEC.PrintCreator.Search
                 //  フリーワード
                 if (!string.IsNullOrWhiteSpace(this.freeWordString))
                 {
-                    XElement optionElement = new XElement("freewords");
-                    this.oldInformationElement.Add(optionElement);
+                    XElement freeWordsElement = new XElement("freewords");
+                    this.oldInformationElement.Add(freeWordsElement);
                     // Title search goes in its own element, while question and explanation share
                     // one problem element marked by attributes.
                     if ((this.freeWordType & 1) == 1)
                     {
-                        optionElement.Add(new XElement("title",
+                        freeWordsElement.Add(new XElement("title",
                             new XElement("freeword", this.freeWordString)));
                     }
-                    var optionTag = new XElement("problem");
+                    var problemElement = new XElement("problem");
                     bool hasValue = false;
                     if ((this.freeWordType & 2) >> 1 == 1)
                     {
-                        optionTag.SetAttributeValue("isquestion", "true");
+                        problemElement.SetAttributeValue("isquestion", "true");
                         hasValue = true;
                     }
                     if ((this.freeWordType & 4) >> 2 == 1)
                     {
-                        optionTag.SetAttributeValue("isexplanation", "true");
+                        problemElement.SetAttributeValue("isexplanation", "true");
                         hasValue = true;
                     }
 
@@ -237,8 +237,8 @@ namespace Dorlania.CYTETEC.PrintCreator.Search
                     // only the title search.
                     if (hasValue)
                     {
-                        optionTag.Add(new XElement("freeword", this.freeWordString));
-                        optionElement.Add(optionTag);
+                        problemElement.Add(new XElement("freeword", this.freeWordString));
+                        freeWordsElement.Add(problemElement);
                     }
                 }
 
