@@ -221,15 +221,14 @@ namespace Dorlania.CYTETEC.PrintCreator.Search
 					else
 					{
 						//一括でないならば実際に使用するCD-ROM IDの行を見つける
-						string usedCdRomId = null;
-						usedCdRomId = searchConditionFileArray.Where(t => t.StartsWith(realCdRomIdKeyName)).FirstOrDefault();
+						string useCdRomIdLine = searchConditionFileArray.Where(t => t.StartsWith(realCdRomIdKeyName)).FirstOrDefault();
 						
 						//一括でなくても該当行があったらCD-ROM IDを書き換える
-						if (usedCdRomId != null)
+						if (useCdRomIdLine != null)
 						{
 							// Takes the text after "USE_CDROM_ID="; for example "USE_CDROM_ID=123"
 							// gives "123".
-							useCdRomId = usedCdRomId.Substring(realCdRomIdKeyName.Count());
+							useCdRomId = useCdRomIdLine.Substring(realCdRomIdKeyName.Count());
 						}
 					}
 						
