@@ -178,8 +178,7 @@ namespace Dorlania.CYTETEC.PrintCreator.Search.CustomizeSearchTarget
                 return false;
             }
 
-            var res = elements.Where(element => this.isSelected(element, target));
-            return res.Any();
+            return elements.Where(element => this.isSelected(element, target)).Any();
         }
 
         /// <summary>
@@ -202,11 +201,10 @@ namespace Dorlania.CYTETEC.PrintCreator.Search.CustomizeSearchTarget
                 return false;
             }
 
-            var res = packageElements.Select(packageElement => new { packageElement, packageID = (string)packageElement.Attribute(XmlAttributeName.ID) })
-                                     .Where(c => !string.IsNullOrEmpty(c.packageID) && target.GroupIDs.Contains(c.packageID))
-                                     .Select(c => c.packageElement);
-
-            return res.Any();
+            return packageElements.Select(packageElement => new { packageElement, packageID = (string)packageElement.Attribute(XmlAttributeName.ID) })
+                                  .Where(c => !string.IsNullOrEmpty(c.packageID) && target.GroupIDs.Contains(c.packageID))
+                                  .Select(c => c.packageElement)
+                                  .Any();
         }
     }
 }
