@@ -116,10 +116,9 @@ namespace Dorlania.CYTETEC.PrintCreator.Search
                 .Where(element => string.Equals((string)element.Attribute("class"), "option"))
                 .FirstOrDefault();
             if (items == null) { return null; }
-            XElement result = items.Elements("type")
+            return items.Elements("type")
                 .Where(type => string.Equals((string)type.Attribute("name"), "出典3"))
                 .FirstOrDefault();
-            return result;
         }
 
         private static void removeOldSourceElement(XElement detailElement)
