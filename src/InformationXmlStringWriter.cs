@@ -79,7 +79,7 @@ namespace Dorlania.CYTETEC.PrintCreator.Search
                 case "type":
                 case "item":
                     var descendants = info.DescendantsAndSelf()
-                        .Where(descendent => string.Equals((string)descendent.Attribute("select"), "true"));
+                        .Where(descendant => string.Equals((string)descendant.Attribute("select"), "true"));
                     if (descendants.Any())
                     {
                         ret = new XElement(info.Name, info.Attributes(),
