@@ -52,9 +52,9 @@ namespace Dorlania.CYTETEC.PrintCreator.Search
                     // filter.xml are merged over them. Setting null makes the next read load them
                     // again.
                     string xmlPath = Path.Combine(GlobalMethod.CYTETECDataPath, "relation_list.xml");
-                    var doc = new RelationFilter(xmlPath);
-                    doc.MergeSelection(relationFilterTempPath);
-                    relationFilterElement = doc;
+                    var filter = new RelationFilter(xmlPath);
+                    filter.MergeSelection(relationFilterTempPath);
+                    relationFilterElement = filter;
                 }
                 return relationFilterElement;
             }
