@@ -515,21 +515,21 @@ namespace Dorlania.CYTETEC.PrintCreator.Search
                 return null;
             }
 
-            XElement targetItems = SourceElement.Element("items");
-            if (targetItems == null)
+            XElement sourceItems = SourceElement.Element("items");
+            if (sourceItems == null)
             {
                 return null;
             }
-            XElement targetItemIDEle = targetItems.Elements("item")
+            XElement sourceItem = sourceItems.Elements("item")
                 .Where(item => string.Equals((string)item.Attribute("class"), className)
                             && string.Equals((string)item.Attribute("type"), (string)typeItem.Attribute("id"))).FirstOrDefault();
 
-            if (targetItemIDEle == null)
+            if (sourceItem == null)
             {
                 return null;
             }
 
-            XElement targetItem = typeItem.Descendants("item").Where(item => string.Equals((string)item.Attribute("id"), (string)targetItemIDEle.Attribute("id"))).FirstOrDefault();
+            XElement targetItem = typeItem.Descendants("item").Where(item => string.Equals((string)item.Attribute("id"), (string)sourceItem.Attribute("id"))).FirstOrDefault();
             if (targetItem == null)
             {
                 return null;
