@@ -362,9 +362,9 @@ namespace Dorlania.CYTETEC.PrintCreator.Search
             try
             {
 
-                FileAttributes fa = File.GetAttributes(sourcePath);
-                fa = fa & ~FileAttributes.ReadOnly; // 読み取り専用の属性を外す
-                File.SetAttributes(sourcePath, fa);
+                FileAttributes attributes = File.GetAttributes(sourcePath);
+                attributes = attributes & ~FileAttributes.ReadOnly; // 読み取り専用の属性を外す
+                File.SetAttributes(sourcePath, attributes);
 
                 return FileDelete(sourcePath);
             }
