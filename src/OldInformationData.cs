@@ -156,7 +156,7 @@ namespace Dorlania.CYTETEC.PrintCreator.Search
         }
 
         //ターゲットファイル検索の場合
-        public System.Xml.Linq.XElement CreateConditionElement(string[] conditionLines, System.Xml.Linq.XDocument dataDocument, string cdRomId, Target target)
+        public XElement CreateConditionElement(string[] conditionLines, XDocument dataDocument, string cdRomId, Target target)
         {
             if (conditionLines == null)
             {
