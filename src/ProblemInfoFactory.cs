@@ -139,7 +139,7 @@ namespace Dorlania.CYTETEC.PrintCreator.Search
                 problemInfo.Siblings.Add(problemInfo);
             }
 
-            problemInfo.OldIndex = -1;
+            problemInfo.OldIndex = ProblemInfo.NotLayouted;
             problemInfo.ConditionXmlData = ConditionXmlData;
             problemInfo.OriginalConditionXmlData = OriginalConditionXmlData;
             problemInfo.SearchMethod = SearchMethod;
