@@ -64,7 +64,7 @@ namespace Dorlania.CYTETEC.PrintCreator.Search
                 udbWindowInteropHelper.Owner = hwndOwner;
 
                 //UDB登録ボタンが押されたとき
-                udbManagerToolWindow.buttonRegister.Click += (val, ex) =>
+                udbManagerToolWindow.buttonRegister.Click += (sender, e) =>
                 {
                     // Setting DialogResult closes the modal manager window and makes ShowDialog
                     // return true.
@@ -73,7 +73,7 @@ namespace Dorlania.CYTETEC.PrintCreator.Search
                 };
 
                 //UDB編集ボタンが押されたとき
-                udbManagerToolWindow.buttonEdit.Click += (val, ex) =>
+                udbManagerToolWindow.buttonEdit.Click += (sender, e) =>
                 {
                     var selectTargetWindow = new SelectTargetWindow(searchInit);
                     selectTargetWindow.Owner = udbManagerToolWindow;
@@ -256,7 +256,7 @@ namespace Dorlania.CYTETEC.PrintCreator.Search
         {
             if(mainWindow == null) return false;
 
-            ObservableCollection<ProblemInfo> _originalProblems = new ObservableCollection<ProblemInfo>();
+            ObservableCollection<ProblemInfo> originalProblems = new ObservableCollection<ProblemInfo>();
             foreach (ProblemInfo item in this.Problems)
             {
                 // Entries whose IsEmpty is true or null are left out; only an explicit false is
@@ -265,11 +265,11 @@ namespace Dorlania.CYTETEC.PrintCreator.Search
                 {
                     continue;
                 }
-                _originalProblems.Add(item);
+                originalProblems.Add(item);
             }
 
             // The dialog works on this filtered copy, so cancelling leaves Problems untouched.
-            mainWindow.OriginalProblems  = _originalProblems;
+            mainWindow.OriginalProblems  = originalProblems;
 
             // モーダルダイアログの表示（Microsoft365画像作成処理をこのオブジェクトに伝播するようにする）
             mainWindow.CreateImage += window_CreateImage;
