@@ -85,8 +85,7 @@ namespace Dorlania.CYTETEC.PrintCreator.Search
                         // abandoned while the manager window stays open.
                         if (selectTargetWindow.SelectedTarget == null)
                         {
-                            var value = "編集対象の情報が正しく取得できませんでした。\n変更をキャンセルします。";
-                            MessageBoxEx.Show(value, MessageBoxImage.Hand);
+                            MessageBoxEx.Show("編集対象の情報が正しく取得できませんでした。\n変更をキャンセルします。", MessageBoxImage.Hand);
                             return;
                         }
 
@@ -306,7 +305,7 @@ namespace Dorlania.CYTETEC.PrintCreator.Search
             var windowInteropHelper = new WindowInteropHelper(window);
             windowInteropHelper.Owner = hwndOwner;
 
-            var result = window.ShowDialog();
+            window.ShowDialog();
         }
     }
 }

@@ -101,8 +101,7 @@ namespace Dorlania.CYTETEC.PrintCreator.Search
                 return string.Empty;
             }
 
-            string value = (string)item.Element("numbervalue");
-            return value;
+            return (string)item.Element("numbervalue");
         }
 
         public XElement GetFreewords()

@@ -201,9 +201,7 @@ namespace Dorlania.CYTETEC.PrintCreator.Search.ProblemInfoXML
             if (template == null || string.IsNullOrWhiteSpace(mzLine) || finder == null ) {
                 return null;
             }
-            XElement problem = createProblemInfo(mzLine);
-
-            return problem;
+            return createProblemInfo(mzLine);
         }
 
 		private XElement createProblemInfo(string line)

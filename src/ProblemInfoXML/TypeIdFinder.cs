@@ -101,8 +101,7 @@ namespace Dorlania.CYTETEC.PrintCreator.Search.ProblemInfoXML
 							   where typeIDAttr != null 
 							   select typeIDAttr.Value;
 
-			string itemTypeId = findItemType.FirstOrDefault();
-			return itemTypeId;
+			return findItemType.FirstOrDefault();
         }
     }
 }
