@@ -48,16 +48,16 @@ namespace Dorlania.CYTETEC.PrintCreator.Search
                 targetCollection = new TargetCollection();
             }
 
-            XElement? categories = searchData.Element(targetsName);
-            if (categories != null)
+            XElement? targetsElement = searchData.Element(targetsName);
+            if (targetsElement != null)
             {
-                IEnumerable<XElement> categoryElements = categories.Elements(targetName);
+                IEnumerable<XElement> targetElements = targetsElement.Elements(targetName);
 
-                foreach (var categoryElement in categoryElements)
+                foreach (var targetElement in targetElements)
                 {
-                    var category = new Target();
+                    var target = new Target();
 
-                    if (category.Init(categoryElement, dataDirectory, groupName, isPackage))
+                    if (target.Init(targetElement, dataDirectory, groupName, isPackage))
                     {
                         // Only book elements are split. A book in two or more groups becomes one
                         // Target per group. Each is parsed again from the element so it has its
@@ -65,23 +65,23 @@ namespace Dorlania.CYTETEC.PrintCreator.Search
                         // entries already present, a book in A and B becomes No 5 with {A} and No
                         // 6 with {B}, both with the same ID. A book with no group stays one entry
                         // with empty GroupIDs.
-                        if (!string.Equals(targetName,"book") || category.IsPackage || category.GroupIDs.Count < 2)
+                        if (!string.Equals(targetName,"book") || target.IsPackage || target.GroupIDs.Count < 2)
                         {
                             // 書籍で1つのグループにしか属していない場合
-                            category.No = targetCollection.Count;
-                            targetCollection.Add(category);
+                            target.No = targetCollection.Count;
+                            targetCollection.Add(target);
                         }
                         else
                         {
                             // 書籍で2つのグループ以上に属している場合、グループ毎に"Target"を生成する
-                            foreach (var gid in category.GroupIDs)
+                            foreach (var groupID in target.GroupIDs)
                             {
-                                var categoryInner = new Target();
-                                if (categoryInner.Init(categoryElement, dataDirectory, groupName, isPackage))
+                                var groupTarget = new Target();
+                                if (groupTarget.Init(targetElement, dataDirectory, groupName, isPackage))
                                 {
-                                    categoryInner.GroupIDs = new ObservableCollection<string>(){gid};
-                                    categoryInner.No = targetCollection.Count;
-                                    targetCollection.Add(categoryInner);
+                                    groupTarget.GroupIDs = new ObservableCollection<string>(){groupID};
+                                    groupTarget.No = targetCollection.Count;
+                                    targetCollection.Add(groupTarget);
                                 }
                             }
                         }
@@ -100,16 +100,15 @@ namespace Dorlania.CYTETEC.PrintCreator.Search
             foreach (Target item in this)
             {
                 // Entries with null GroupIDs keep their previous GroupNo.
-                if ((item.GroupIDs == null))
+                if (item.GroupIDs == null)
                 {
                     continue;
                 }
 
                 // Only the first group ID counts. GroupNo becomes its 1-based position in
                 // groupCollection, or 0 when the book has no group or the ID is not listed.
-                string? top_groupid = item.GroupIDs.ElementAtOrDefault(0);
-                int sort = groupCollection.GetTargetGroupNoFromID(top_groupid);
-                item.GroupNo = sort;
+                string? firstGroupID = item.GroupIDs.ElementAtOrDefault(0);
+                item.GroupNo = groupCollection.GetTargetGroupNoFromID(firstGroupID);
             }
         }
 
