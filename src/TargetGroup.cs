@@ -252,10 +252,10 @@ namespace Dorlania.CYTETEC.PrintCreator.Search
                 // the parameterless constructor ensures. Blank IDs are skipped.
                 foreach (XElement targetGroup in searchData.Elements("group"))
                 {
-                    string? id2 = (string?)targetGroup.Attribute("id");
-                    if (!string.IsNullOrWhiteSpace(id2))
+                    string? groupID = (string?)targetGroup.Attribute("id");
+                    if (!string.IsNullOrWhiteSpace(groupID))
                     {
-                        GroupIDs.Add(id2);
+                        GroupIDs.Add(groupID);
                     }
                 }
 
