@@ -401,15 +401,15 @@ namespace Dorlania.CYTETEC.PrintCreator.Search
                         string newPackageGroupID = createTargetGroupID(this.PackageGroupCollection);
 
                         // カスタマイズ系統をデータベースグループに追加する
-                        TargetGroup customTargetGroupTemp = new TargetGroup(newPackageGroupID, customTargetGroup.Name, null, new ObservableCollection<string>());
+                        TargetGroup customPackageGroup = new TargetGroup(newPackageGroupID, customTargetGroup.Name, null, new ObservableCollection<string>());
                         // The new ID was checked against the product list as it stands now, with
                         // earlier custom products included, so each custom product gets its own
                         // ID. For example, the second one gets 10001 when the first took 10000.
-                        customTargetGroupTemp.IsCustomized = true;
+                        customPackageGroup.IsCustomized = true;
                         // The custom product is linked to the ID of the favourite lineage inserted
                         // at index 1 of GroupCollection.
-                        customTargetGroupTemp.GroupIDs.Add(newTargetGroupID);
-                        PackageGroupCollection.Insert(customGroupNo, customTargetGroupTemp);
+                        customPackageGroup.GroupIDs.Add(newTargetGroupID);
+                        PackageGroupCollection.Insert(customGroupNo, customPackageGroup);
                         customGroupNo++;
 
                         // カテゴリ系統を更新
@@ -442,9 +442,9 @@ namespace Dorlania.CYTETEC.PrintCreator.Search
                             // The copy would otherwise share GroupIDs with the source book. The
                             // next line therefore replaces the collection instead of changing it,
                             // and the source book keeps its own products.
-                            var temp = new Target(item.TargetItem);
-                            temp.GroupIDs = new ObservableCollection<string> { newPackageGroupID }; // 系統をカスタマイズ書籍データベースに所属するように更新
-                            this.CustomBookCollection.Add(temp);
+                            var customBook = new Target(item.TargetItem);
+                            customBook.GroupIDs = new ObservableCollection<string> { newPackageGroupID }; // 系統をカスタマイズ書籍データベースに所属するように更新
+                            this.CustomBookCollection.Add(customBook);
                         }
                         // Each custom book's GroupNo becomes the 1-based position of its custom
                         // product. Books of the first custom product, at index 1, get 2.
