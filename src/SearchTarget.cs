@@ -571,7 +571,7 @@ namespace Dorlania.CYTETEC.PrintCreator.Search
             }
 
             // 製品で使われている書籍
-            var bookArray = 
+            var productBooks = 
                 from book in bookCollection 
                 where book.GroupIDs != null && book.GroupIDs.Contains(databaseGroup.ID) && !book.IsPackage
                 select book;
@@ -580,10 +580,10 @@ namespace Dorlania.CYTETEC.PrintCreator.Search
             Dictionary<string, Target>? bookDictionary = null;
             try
             {
-                // bookArray is a deferred query and is enumerated again below. That gives the same
+                // productBooks is a deferred query and is enumerated again below. That gives the same
                 // books each time because nothing here changes GroupIDs or IsPackage. ToDictionary
                 // throws on a repeated ID, and the catch returns before any No or Key is touched.
-                bookDictionary = bookArray.ToDictionary(book => book.ID);
+                bookDictionary = productBooks.ToDictionary(book => book.ID);
             }
             catch
             {
@@ -591,12 +591,12 @@ namespace Dorlania.CYTETEC.PrintCreator.Search
             }
 
             // Noの順番を記憶する
-            int[] bookNoArray = bookArray.Select(target => target.No).ToArray();
+            int[] bookNoArray = productBooks.Select(target => target.No).ToArray();
             // The existing No values are handed out again in the new order, so the product keeps
             // the same set of numbers. Example: A=5, B=6, C=7 with order C, A gives C=5, A=6 and
             // the unlisted B=7. -1 marks a book not yet placed. Key is cleared so that only listed
             // books carry one.
-            foreach (Target book in bookArray)
+            foreach (Target book in productBooks)
             {
                 book.No = -1;
                 book.Key = null;
@@ -604,20 +604,20 @@ namespace Dorlania.CYTETEC.PrintCreator.Search
 
             // orderに従ってNoと順番を再設定する
             int bookNoIndex = 0;
-            foreach (var book in orderList)
+            foreach (var order in orderList)
             {
                 // Order entries with no ID, naming a book outside this product or a book already
                 // placed, are skipped and use up no number.
-                if (book != null && string.IsNullOrEmpty(book.ID) == false && bookDictionary.TryGetValue(book.ID, out Target? target) && target.No == -1)
+                if (order != null && string.IsNullOrEmpty(order.ID) == false && bookDictionary.TryGetValue(order.ID, out Target? target) && target.No == -1)
                 {
                     target.No = bookNoArray[bookNoIndex];
-                    target.Key = book.Key;
+                    target.Key = order.Key;
                     bookNoIndex++;
                 }
             }
 
             // orderに記載が無かった書籍にNoを設定する
-            foreach (var book in bookArray)
+            foreach (var book in productBooks)
             {
                 // Unlisted books take the remaining numbers in their existing sequence, after all
                 // listed ones.
