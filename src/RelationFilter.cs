@@ -218,7 +218,7 @@ namespace Dorlania.CYTETEC.PrintCreator.Search
 
             foreach (var item in relationFilterDictionary)
             {
-                Dictionary<string, string> selectedXElements = new Dictionary<string, string>();
+                Dictionary<string, string> selectValues = new Dictionary<string, string>();
 
                 XElement thisElement = item.Value;
 
@@ -232,17 +232,17 @@ namespace Dorlania.CYTETEC.PrintCreator.Search
                 if (filterElement == null)
                     continue;
 
-                foreach (XElement dSeriesElement in filterElement.Descendants("series"))
+                foreach (XElement filterSeriesElement in filterElement.Descendants("series"))
                 {
                     // Series without an id share the empty key. When an id repeats, the first
                     // occurrence's select value wins.
-                    string id = (string)dSeriesElement.Attribute("id") ?? string.Empty;
+                    string id = (string)filterSeriesElement.Attribute("id") ?? string.Empty;
 
-                    if (selectedXElements.ContainsKey(id))
+                    if (selectValues.ContainsKey(id))
                         continue;
 
                     // A series with no select attribute counts as selected.
-                    selectedXElements.Add(id, (string)dSeriesElement.Attribute("select") ?? "true");
+                    selectValues.Add(id, (string)filterSeriesElement.Attribute("select") ?? "true");
                 }
 
                 // Merged subjects are edited in place; a series absent from the file is reset to
@@ -251,7 +251,7 @@ namespace Dorlania.CYTETEC.PrintCreator.Search
                 {
                     string selected;
 
-                    if (selectedXElements.TryGetValue((string)thisSeriesElement.Attribute("id") ?? string.Empty, out selected))
+                    if (selectValues.TryGetValue((string)thisSeriesElement.Attribute("id") ?? string.Empty, out selected))
                     {
                         thisSeriesElement.SetAttributeValue("select", selected);
                     }
