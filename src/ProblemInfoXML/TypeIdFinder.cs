@@ -82,8 +82,8 @@ namespace Dorlania.CYTETEC.PrintCreator.Search.ProblemInfoXML
             // Only items groups whose class matches the template item are searched for the id.
             var itemClasses = from classNode
                           in Condition.Elements(XName.Get("items"))
-                          let classIDAttr2 = classNode.Attribute(XName.Get("class"))
-                          where (classIDAttr2 != null && classIDAttr2.Value.Equals(classIDAttr.Value))
+                          let classNodeAttr = classNode.Attribute(XName.Get("class"))
+                          where (classNodeAttr != null && classNodeAttr.Value.Equals(classIDAttr.Value))
                           select classNode;
 
 
