@@ -155,12 +155,12 @@ namespace Dorlania.CYTETEC.PrintCreator.Search
                 return true;
 
             // バージョン情報のチェックを追加
-            IEnumerable<XElement> rootElements2 =
+            IEnumerable<XElement> changedElements =
                 rootElements.Where(element =>
                     !string.Equals((string)fileElement.Attribute("CopyFileCheckVer"), (string)element.Attribute("CopyFileCheckVer")) ||
                     !isSameLastWriteTime((string)fileElement.Attribute("lastwritetime"), (string)element.Attribute("lastwritetime")));
 
-            if (rootElements2.Any())
+            if (changedElements.Any())
             {
                 return true;
             }
