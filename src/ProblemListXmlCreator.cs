@@ -37,8 +37,8 @@ namespace Dorlania.CYTETEC.PrintCreator.Search {
       // so ProblemListXml then belongs to this document.
       var problemListDocument = new XDocument(this.ProblemListXml);
       if (problemListDocument != null && problemListDocument.Root != null) {
-        var inters = problemListDocument.Root.Elements("search");
-        foreach (var search in inters) {
+        var searches = problemListDocument.Root.Elements("search");
+        foreach (var search in searches) {
           // Target lists are merged only from available searches, so targets of dropped searches
           // never widen the choices.
           if (this.isAvailableSearchItem(search)) {
