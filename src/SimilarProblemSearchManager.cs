@@ -397,11 +397,11 @@ namespace Dorlania.CYTETEC.PrintCreator.Search
 
             if (string.IsNullOrEmpty(directory)) return null;
 
-            string searchDirectoryPath = 
+            string searchInfoPath = 
                 System.IO.Path.Combine(GlobalMethod.CYTETECDataPath, directory, "search_info.xml");
 
-            if (string.IsNullOrEmpty(searchDirectoryPath)) return null;
-            if (!System.IO.File.Exists(searchDirectoryPath)) return null;
+            if (string.IsNullOrEmpty(searchInfoPath)) return null;
+            if (!System.IO.File.Exists(searchInfoPath)) return null;
 
             XDocument document = null;
 
