@@ -57,8 +57,8 @@ namespace Dorlania.CYTETEC.PrintCreator.Search
 		/// <param name="path">保存先パス</param>
 		public void Save(string path)
 		{
-			var filePath = Path.GetDirectoryName(path);
-			if (!string.IsNullOrEmpty(filePath) && Directory.Exists(filePath) == false) { Directory.CreateDirectory(filePath); }
+			var directoryPath = Path.GetDirectoryName(path);
+			if (!string.IsNullOrEmpty(directoryPath) && Directory.Exists(directoryPath) == false) { Directory.CreateDirectory(directoryPath); }
 
 			// ここではディレクトリを先に作るだけ
 			// ファイル自体は後で作る
