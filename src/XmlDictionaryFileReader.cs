@@ -110,7 +110,7 @@ namespace Dorlania.CYTETEC.PrintCreator.Search
 		    		fileStream.Position += index * sizeof(long);
 
 		    		var streamPosition = reader.ReadInt64();
-		    		if (streamPosition == 0) { return false;; }
+		    		if (streamPosition == 0) { return false; }
 
 		    		// readerをstreamPosition位置まで移動
 		    		fileStream.Position = streamPosition;
