@@ -116,11 +116,11 @@ namespace Dorlania.CYTETEC.PrintCreator.Search
                 return null;
             }
 
-            var queryCheckItem = from subCondition in numberInfoElement.Elements("selectors")
+            var querySelectors = from subCondition in numberInfoElement.Elements("selectors")
                                  where string.Equals((string)subCondition.Attribute("class"), className)
                                  select subCondition;
 
-            return queryCheckItem.FirstOrDefault();
+            return querySelectors.FirstOrDefault();
         }
 
         /// <summary>
@@ -134,14 +134,14 @@ namespace Dorlania.CYTETEC.PrintCreator.Search
         {
             // No null check is needed here, since GetSelectorsElement already returns null for a
             // null condition.
-            var checkItemsElement = GetSelectorsElement(condition, className);
-            if (checkItemsElement == null)
+            var selectorsElement = GetSelectorsElement(condition, className);
+            if (selectorsElement == null)
             {
                 return null;
             }
 
             // Only the first <selectors> element for the class is searched for <selectortype>.
-            var queryType = from subCondition in checkItemsElement.Elements("selectortype")
+            var queryType = from subCondition in selectorsElement.Elements("selectortype")
                             where string.Equals((string)subCondition.Attribute("id"), typeID)
                             select subCondition;
 
