@@ -527,7 +527,7 @@ namespace Dorlania.CYTETEC.PrintCreator.Search
             }
 
             // xmlファイルに問題情報が存在しようとしているかどうか。
-            var problemName = destDocument.Root.Elements("problem").
+            var sameNameProblems = destDocument.Root.Elements("problem").
                 Where(p =>
                 {
                     // Duplicates are matched by file name alone, ignoring case and folder, so
@@ -537,12 +537,12 @@ namespace Dorlania.CYTETEC.PrintCreator.Search
                 });
 
             // 問題が存在しない場合
-            if (problemName == null || problemName.Count() < 1)
+            if (sameNameProblems == null || sameNameProblems.Count() < 1)
             {
                 // 問題ファイルをインポートしようとしているフォルダを作る
-                FileInfo sorceFolder = new FileInfo(copyDestinationProblemPath);
+                FileInfo destinationFileInfo = new FileInfo(copyDestinationProblemPath);
                 // フォルダ内に1000以上のファイルが入ってないか
-                if (sorceFolder.Directory.Exists && sorceFolder.Directory.GetFiles().Count() >= 1000)
+                if (destinationFileInfo.Directory.Exists && destinationFileInfo.Directory.GetFiles().Count() >= 1000)
                 {
                     string fileName = RegisterToUserDatabase.GetRandomFileNameForUDB(destFileInfo.Directory);
                     // データベースのファイル数が1000以上にならないようにするために，新しいフォルダを作る
