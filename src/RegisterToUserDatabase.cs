@@ -387,7 +387,7 @@ namespace Dorlania.CYTETEC.PrintCreator.Search
 
             int ranNum = 0;
 
-            FileInfo[] fileInfoNotExist = null;
+            FileInfo[] existingFiles = null;
             // ファイルがすでに存在したら繰り返す。
             do
             {
@@ -401,9 +401,9 @@ namespace Dorlania.CYTETEC.PrintCreator.Search
 
                 // Searches every subfolder, since the name must be unique across the whole
                 // database and not just the folder it lands in.
-                fileInfoNotExist = directoryInfo.GetFiles(fileName, SearchOption.AllDirectories);
+                existingFiles = directoryInfo.GetFiles(fileName, SearchOption.AllDirectories);
 
-            } while (fileInfoNotExist.Count() != 0);
+            } while (existingFiles.Count() != 0);
 
             return fileName;
         }
