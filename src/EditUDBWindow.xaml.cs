@@ -376,9 +376,9 @@ namespace Dorlania.CYTETEC.PrintCreator.Search
                 {
                     if (problem.IsChecked == true)
                     {
-                        var path2 = IO.Path.Combine(GlobalMethod.STDBUDBDataPath, problem.PathName, problem.FileName);
-                        var explanation = GlobalMethod.GetExplanationFilePathFromProblemFilePath(path2);
-                        GlobalMethod.FileDelete(path2);
+                        var problemFilePath = IO.Path.Combine(GlobalMethod.STDBUDBDataPath, problem.PathName, problem.FileName);
+                        var explanation = GlobalMethod.GetExplanationFilePathFromProblemFilePath(problemFilePath);
+                        GlobalMethod.FileDelete(problemFilePath);
                         GlobalMethod.FileDelete(explanation);
                         var plElement = getMatchProblemElement(problem, doc.Root);
                         if (plElement != null) plElement.Remove();
@@ -435,13 +435,13 @@ namespace Dorlania.CYTETEC.PrintCreator.Search
                                 newElement.SetAttributeValue("idxbasepath", GlobalMethod.STDBUDBDataPath);
                                 problemInfoDelayedFactory.SourceElement = newElement;
                                 problemInfoDelayedFactory.SiblingsProblems = new ObservableCollection<ProblemInfo>();
-                                var problem2 = problemInfoDelayedFactory.CreateProblemInfo();
-                                problem2.ProblemFileType = ProblemInfo.FileType.UserDatabaseProblem;
-                                replaceProblem(problem2);
+                                var editedProblem = problemInfoDelayedFactory.CreateProblemInfo();
+                                editedProblem.ProblemFileType = ProblemInfo.FileType.UserDatabaseProblem;
+                                replaceProblem(editedProblem);
                                 // The edited element replaces its copy in searchResult, so a later
                                 // filter or Cancel shows the change. This throws if searchResult
                                 // holds no match.
-                                element = getMatchProblemElement(problem2, searchResult);
+                                element = getMatchProblemElement(editedProblem, searchResult);
                                 element.ReplaceWith(new XElement(newElement));
                                 ucSelectLayoutProblems.UpdatePage(false);
                             }
