@@ -344,9 +344,7 @@ namespace Dorlania.CYTETEC.PrintCreator.Search
             if (target != null)
             {
                 // データベースのDBディレクトリ
-                string databasePath = Path.Combine(GlobalMethod.STDBUDBDataPath, target.Directory);
-
-                return databasePath;
+                return Path.Combine(GlobalMethod.STDBUDBDataPath, target.Directory);
             }
             return null;
         }
@@ -365,9 +363,7 @@ namespace Dorlania.CYTETEC.PrintCreator.Search
                 if (databasePath != null)
                 {
                     // データベースのDBディレクトリ
-                    string problemInfoPath = Path.Combine(databasePath, "problem_info.xml");
-
-                    return problemInfoPath;
+                    return Path.Combine(databasePath, "problem_info.xml");
                 }
             }
             return null;

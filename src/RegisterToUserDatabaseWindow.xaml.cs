@@ -848,8 +848,7 @@ namespace Dorlania.CYTETEC.PrintCreator.Search
             factory.SourceElement = problemInformationsElement;
             factory.SiblingsProblems = new ObservableCollection<ProblemInfo>();
             factory.SearchMethod = "filename";
-            var result = factory.CreateProblemInfo();
-            return result;
+            return factory.CreateProblemInfo();
         }
 
         /// <summary>ユーザーデータベースから登録された情報を持った条件Xmlを作成する</summary>
