@@ -205,8 +205,7 @@ namespace Dorlania.CYTETEC.PrintCreator.Search
             var conditionXml = getSearchConditionData(RegisterTarget);
             if (conditionXml != null)
             {
-                var problems = createProblems.GetProblems(result, conditionXml.Root);
-                this.Problems = problems;
+                this.Problems = createProblems.GetProblems(result, conditionXml.Root);
                 ucSelectLayoutProblems.ConditionInformation = createProblems.ConditionCollection;
             }
         }
@@ -467,12 +466,11 @@ namespace Dorlania.CYTETEC.PrintCreator.Search
         {
             if (rootElement != null)
             {
-                var element = rootElement.Elements("problem").Where(originalProblem =>
+                return rootElement.Elements("problem").Where(originalProblem =>
                 {
                     return (string.Equals((string)originalProblem.Attribute("idxpath"), problem.PathName, StringComparison.OrdinalIgnoreCase) &&
                     string.Equals((string)originalProblem.Attribute("filepath"), problem.FileName, StringComparison.OrdinalIgnoreCase));
                 }).FirstOrDefault();
-                return element;
             }
             return null;
         }
