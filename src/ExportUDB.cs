@@ -62,8 +62,7 @@ namespace Dorlania.CYTETEC.PrintCreator.Search
             this.LastErrorMessage = string.Empty;
             try
             {
-                string path = GlobalMethod.STDBUDBDataPath;
-                DirectoryInfo udbDirectory = new DirectoryInfo(path);
+                DirectoryInfo udbDirectory = new DirectoryInfo(GlobalMethod.STDBUDBDataPath);
                 if (!udbDirectory.Exists)
                 {
                     return ExportResult.NoData;

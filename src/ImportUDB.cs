@@ -673,8 +673,7 @@ namespace Dorlania.CYTETEC.PrintCreator.Search
             // 一時フォルダのパスを取得
             try
             {
-                string path = Path.Combine(GlobalMethod.CYTETECTempPath, "UDB");
-                DirectoryInfo tempDirectoryInfo = new DirectoryInfo(path);
+                DirectoryInfo tempDirectoryInfo = new DirectoryInfo(Path.Combine(GlobalMethod.CYTETECTempPath, "UDB"));
                 // Nothing to do is still a success; only a failed delete returns false, with the
                 // message kept in LastMessage.
                 if (tempDirectoryInfo.Exists)

@@ -75,8 +75,7 @@ namespace Dorlania.CYTETEC.PrintCreator.Search
                     return;
                 }
 
-                string udbDir = ofd.SelectedPath;
-                result = iudb.ImportOldUDB(udbDir);
+                result = iudb.ImportOldUDB(ofd.SelectedPath);
             }
             else if (selectBtn == MessageBoxResult.No)
             {
@@ -90,8 +89,7 @@ namespace Dorlania.CYTETEC.PrintCreator.Search
                     return;
                 }
 
-                string fileName = ofd.FileName;
-                result = iudb.ImportNowUDB(fileName);
+                result = iudb.ImportNowUDB(ofd.FileName);
             }
             else
             {
