@@ -22,9 +22,8 @@ namespace Dorlania.CYTETEC.PrintCreator.Search
 			POINT pt;
 			GetCursorPos(out pt);
 			var source = PresentationSource.FromVisual(v) as HwndSource;
-			var hwnd = source.Handle;
-			ScreenToClient(hwnd, ref pt);;
-			return new Point(pt.X * source.CompositionTarget.TransformFromDevice.M11, pt.Y * source.CompositionTarget.TransformFromDevice.M22);;
+			ScreenToClient(source.Handle, ref pt);
+			return new Point(pt.X * source.CompositionTarget.TransformFromDevice.M11, pt.Y * source.CompositionTarget.TransformFromDevice.M22);
 		}
 
 		/// <summary>
