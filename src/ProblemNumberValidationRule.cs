@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Text.RegularExpressions;
 using System.Globalization;
 using System.Windows.Controls;
-using System;
 
 namespace Dorlania.CYTETEC.PrintCreator.Search {
     /// <summary>
@@ -27,16 +26,16 @@ namespace Dorlania.CYTETEC.PrintCreator.Search {
             }
             string str2 = GlobalMethod.ConvertProblemNumberStringToHankaku(str1);
             IEnumerable<string> words = str2.Split(',');
-            if (!(words.All<string>((Func<string, bool>)(word => this.isNumberWord1(word)))))
+            if (!words.All(word => this.isNumberWord1(word)))
             {
-                return new ValidationResult(false, (object)"問題番号には1～9999までの数字またはアルファベットを入力してください。\n複数の番号を入力する場合は 3,5,7 のようにカンマで区切ります。\n範囲を指定する場合は 1-10 のようにハイフンでつなげます。");
+                return new ValidationResult(false, errorMessage);
             }
             // Second pass splits each comma item on spaces, so "1 3" checks as two tokens; empty
             // tokens from doubled spaces are dropped, but an all-space item already failed the
             // first pass.
-            if (!(words.SelectMany<string, string, string>((Func<string, IEnumerable<string>>)(word => (IEnumerable<string>)word.Split(new char[] { ' ' }, StringSplitOptions.RemoveEmptyEntries)), (Func<string, string, string>)((word, subWord) => subWord)).All<string>((Func<string, bool>)(word => this.isNumberWord2(word)))))
+            if (!words.SelectMany(word => word.Split(new char[] { ' ' }, StringSplitOptions.RemoveEmptyEntries), (word, subWord) => subWord).All(word => this.isNumberWord2(word)))
             {
-                return new ValidationResult(false, (object)"問題番号には1～9999までの数字またはアルファベットを入力してください。\n複数の番号を入力する場合は 3,5,7 のようにカンマで区切ります。\n範囲を指定する場合は 1-10 のようにハイフンでつなげます。");
+                return new ValidationResult(false, errorMessage);
             }
             return ValidationResult.ValidResult;
         }
