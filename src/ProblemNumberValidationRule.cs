@@ -19,13 +19,13 @@ namespace Dorlania.CYTETEC.PrintCreator.Search {
             {
                 return ValidationResult.ValidResult;
             }
-            string str1 = value.ToString();
-            if (string.IsNullOrWhiteSpace(str1))
+            string text = value.ToString();
+            if (string.IsNullOrWhiteSpace(text))
             {
                 return ValidationResult.ValidResult;
             }
-            string str2 = GlobalMethod.ConvertProblemNumberStringToHankaku(str1);
-            IEnumerable<string> words = str2.Split(',');
+            string hankakuText = GlobalMethod.ConvertProblemNumberStringToHankaku(text);
+            IEnumerable<string> words = hankakuText.Split(',');
             if (!words.All(word => this.isNumberWord1(word)))
             {
                 return new ValidationResult(false, errorMessage);
