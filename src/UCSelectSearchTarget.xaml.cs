@@ -150,8 +150,8 @@ namespace Dorlania.CYTETEC.PrintCreator.Search
                     {
                         // A package is kept only when the selected group's ID appears in its
                         // GroupIDs. The match is exact and case-sensitive.
-                        string hoge = groupID.FirstOrDefault(id => id == selectedGroup.ID);
-                        if (hoge != null)
+                        string matchedGroupID = groupID.FirstOrDefault(id => id == selectedGroup.ID);
+                        if (matchedGroupID != null)
                         {
                             e.Accepted = true;
                         }
@@ -402,9 +402,9 @@ namespace Dorlania.CYTETEC.PrintCreator.Search
                     {
                         // This loop walks the filtered view, not the full PackageGroupCollection,
                         // so packages hidden by the group filter do not count.
-                        foreach (var hoge in this.listBoxPackageSelector.ItemsSource)
+                        foreach (var package in this.listBoxPackageSelector.ItemsSource)
                         {
-                            selectedPackage = hoge as TargetGroup;
+                            selectedPackage = package as TargetGroup;
                             if (selectedPackage.ID != null)
                             {
                                 ObservableCollection<string> groupID = target.GroupIDs;
