@@ -77,12 +77,12 @@ namespace Dorlania.CYTETEC.PrintCreator.Search
 
             // Only "true" or "false" change NoWrap. Any other value keeps the constructor default
             // of false.
-            string gammer = (string)itemsElement.Attribute("nowrap");
-            if (string.Equals(gammer, "true"))
+            string noWrap = (string)itemsElement.Attribute("nowrap");
+            if (string.Equals(noWrap, "true"))
             {
                 itemTypeCollection.NoWrap = true;
             }
-            else if (string.Equals(gammer, "false"))
+            else if (string.Equals(noWrap, "false"))
             {
                 itemTypeCollection.NoWrap = false;
             }
