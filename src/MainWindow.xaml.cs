@@ -666,13 +666,13 @@ namespace Dorlania.CYTETEC.PrintCreator.Search
 			engine.Condition = condition;
 
 			// 検索結果を画面表示用の問題情報クラスに展開する関数の型を初期化する (※各種情報は後で入れる)
-			var c = new ProblemInfoDelayedFactory();
-			c.OriginalConditionXmlData = doc.Root;
+			var problemInfoFactory = new ProblemInfoDelayedFactory();
+			problemInfoFactory.OriginalConditionXmlData = doc.Root;
 			// For now the condition points at the search_info.xml data. The problem list page
 			// overwrites it later.
-			c.ConditionXmlData = doc.Root;			// PathはこのタイミングではXMLファイル、後で問題一覧画面向けに上書き
-			c.SearchMethod = condition.SearchType;
-			createProblems.ProblemInfoCreator = c;
+			problemInfoFactory.ConditionXmlData = doc.Root;			// PathはこのタイミングではXMLファイル、後で問題一覧画面向けに上書き
+			problemInfoFactory.SearchMethod = condition.SearchType;
+			createProblems.ProblemInfoCreator = problemInfoFactory;
 
 			if (this.searchTarget == null)
 			{
@@ -924,21 +924,21 @@ namespace Dorlania.CYTETEC.PrintCreator.Search
 
 
             // 検索結果の問題情報リストを取得
-            var c = new ProblemInfoDelayedFactory();
+            var problemInfoFactory = new ProblemInfoDelayedFactory();
 
-			c.OriginalConditionXmlData = doc.Root;
-			c.ConditionXmlData = doc.Root;
+			problemInfoFactory.OriginalConditionXmlData = doc.Root;
+			problemInfoFactory.ConditionXmlData = doc.Root;
 
-			c.SourceElement = problemsElement;
+			problemInfoFactory.SourceElement = problemsElement;
 			// The problem is built against an empty sibling collection, so it does not belong to
 			// any result list.
-			c.SiblingsProblems = new ObservableCollection<ProblemInfo>();
-			c.SearchMethod = engine.Condition.SearchType;
+			problemInfoFactory.SiblingsProblems = new ObservableCollection<ProblemInfo>();
+			problemInfoFactory.SearchMethod = engine.Condition.SearchType;
 			
-			this.createProblems.ProblemInfoCreator = c;
+			this.createProblems.ProblemInfoCreator = problemInfoFactory;
 
 
-			var addProblem =c.CreateProblemInfo();
+			var addProblem =problemInfoFactory.CreateProblemInfo();
 
 			//単元のボタン選択が出現
 			Windows.UCSelectAddOrSearch addOrSearch = new Windows.UCSelectAddOrSearch();
