@@ -1444,7 +1444,7 @@ namespace Dorlania.CYTETEC.PrintCreator.Search
 				return -1;
 
 			//リストから消されたアイテムかを探して取得
-			ProblemInfo deleteInfo = this.Problems.Skip(i + 1).Where(problem => (problem.OldIndex != -1)).FirstOrDefault();
+			ProblemInfo deleteInfo = this.Problems.Skip(i + 1).Where(problem => (problem.OldIndex != ProblemInfo.NotLayouted)).FirstOrDefault();
 			if (deleteInfo == null)
 				return -1;
 

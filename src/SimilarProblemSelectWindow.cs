@@ -145,7 +145,7 @@ namespace Dorlania.CYTETEC.PrintCreator.Search
             // A problem with OldIndex -1 was added by this search; only when at least one exists
             // is the replace target dropped.
             bool isExistNaiiyakuProblems =
-                this.Problems.Where((ProblemInfo problem) => { return problem.OldIndex == -1; }).
+                this.Problems.Where((ProblemInfo problem) => { return problem.OldIndex == ProblemInfo.NotLayouted; }).
                 Any();
 
             ObservableCollection<ProblemInfo> originalProblems =
