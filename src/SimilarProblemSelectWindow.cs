@@ -144,7 +144,7 @@ namespace Dorlania.CYTETEC.PrintCreator.Search
             }
             // A problem with OldIndex -1 was added by this search; only when at least one exists
             // is the replace target dropped.
-            bool isExistNaiiyakuProblems =
+            bool isExistNotLayoutedProblems =
                 this.Problems.Where((ProblemInfo problem) => { return problem.OldIndex == ProblemInfo.NotLayouted; }).
                 Any();
 
@@ -153,7 +153,7 @@ namespace Dorlania.CYTETEC.PrintCreator.Search
             foreach (var problem in this.Problems)
             {
                 if (problem.SimilarSearchStatus == ProblemInfo.SimilarProblemSearchStatus.ReplaceTarget &&
-                    isExistNaiiyakuProblems == true)
+                    isExistNotLayoutedProblems == true)
                 {
                     // With no new problems the replace target is kept, so a replacement that found
                     // nothing does not lose the original problem.
