@@ -1736,8 +1736,8 @@ namespace Dorlania.CYTETEC.PrintCreator.Search
 					// 項目IDリストの整合性が取れているはず
 					for (int elemId = 0; elemId < count; elemId++)
 					{
-						var lastParts = noCheckedAndEnabledProblems.ElementAt(selectCand.ElementAt(elemId));
-						lastParts.IsChecked = true;
+						var randomProblem = noCheckedAndEnabledProblems.ElementAt(selectCand.ElementAt(elemId));
+						randomProblem.IsChecked = true;
 
 					}
 				}
