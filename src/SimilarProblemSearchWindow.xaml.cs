@@ -99,11 +99,11 @@ namespace Dorlania.CYTETEC.PrintCreator.Search
                     // by content, and only the chosen instance must be marked.
                     if (object.ReferenceEquals(element, cmb.SelectedItem))
                     {
-                        element.SetAttributeValue(XName.Get("select"), "true");
+                        element.SetAttributeValue("select", "true");
                     }
                     else
                     {
-                        element.SetAttributeValue(XName.Get("select"), "false");
+                        element.SetAttributeValue("select", "false");
                     }
                 }
             }
@@ -139,7 +139,7 @@ namespace Dorlania.CYTETEC.PrintCreator.Search
             {
                 return;
             }
-            XElement sameThemeElement = element.Element(XName.Get(xmlElementName));
+            XElement sameThemeElement = element.Element(xmlElementName);
             if (sameThemeElement == null)
             {
                 return;
@@ -149,7 +149,7 @@ namespace Dorlania.CYTETEC.PrintCreator.Search
             // its current selection.
             foreach (XElement subElement in subElements)
             {
-                string attribute = (string)subElement.Attribute(XName.Get("select"));
+                string attribute = (string)subElement.Attribute("select");
                 if (string.Equals(attribute, "true"))
                 {
                     // Setting SelectedValue raises SelectionChanged, which rewrites every
