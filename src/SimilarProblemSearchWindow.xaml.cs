@@ -65,12 +65,12 @@ namespace Dorlania.CYTETEC.PrintCreator.Search
 
         private void buttonTheme_Click(object sender, RoutedEventArgs e)
         {
-            ProblemInformationWindow dw = new ProblemInformationWindow(false);
+            ProblemInformationWindow informationWindow = new ProblemInformationWindow(false);
             // Assumes SearchManager has been set; this handler has no null check, unlike the two
             // result buttons.
-            dw.SetProblem(this.SearchManager.Problem);
-            dw.Owner = this;
-            dw.ShowDialog();
+            informationWindow.SetProblem(this.SearchManager.Problem);
+            informationWindow.Owner = this;
+            informationWindow.ShowDialog();
         }
 
         private void buttonHelp_Click(object sender, RoutedEventArgs e)
@@ -88,11 +88,11 @@ namespace Dorlania.CYTETEC.PrintCreator.Search
 
             // ドロップダウンで選択状態になったXElementの属性selectを true に、
             // それ以外の要素のselect属性を false にする。
-            foreach (Object obj in cmb.ItemsSource)
+            foreach (Object item in cmb.ItemsSource)
             {
                 // Items that are not XElement are skipped and keep whatever select attribute they
                 // had.
-                XElement element = obj as XElement;
+                XElement element = item as XElement;
                 if (element != null)
                 {
                     // Reference equality is used because two distinct elements can compare equal
