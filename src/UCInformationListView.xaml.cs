@@ -3,7 +3,6 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Xml.Linq;
-using Dorlania.CYTETEC.PrintCreator;
 
 namespace Dorlania.CYTETEC.PrintCreator.Search
 {
@@ -25,8 +24,6 @@ namespace Dorlania.CYTETEC.PrintCreator.Search
         public UCInformationListView()
         {
             InitializeComponent();
-
-            var b = new System.Windows.Data.Binding();
         }
 
         public XElement InformationElement
