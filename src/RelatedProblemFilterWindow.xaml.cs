@@ -1,4 +1,3 @@
-using Dorlania.CYTETEC.PrintCreator.Search;
 using System;
 using System.Windows;
 using System.Windows.Controls;
