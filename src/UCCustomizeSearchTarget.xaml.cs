@@ -242,10 +242,10 @@ namespace Dorlania.CYTETEC.PrintCreator.Search{
 			if (dragGhost != null) {
 				// Cursor position is read directly because QueryContinueDrag gives no mouse
 				// coordinates; the ghost is placed relative to the list's top-left.
-				Point p1 = CursorInfo.GetNowPosition(this);
-				Point p2 = this.PointFromScreen(listBoxCustomGroup.PointToScreen(new Point(0, 0)));
-				dragGhost.LeftOffset = p1.X - p2.X;
-				dragGhost.TopOffset = p1.Y - p2.Y;
+				Point cursorPos = CursorInfo.GetNowPosition(this);
+				Point listPos = this.PointFromScreen(listBoxCustomGroup.PointToScreen(new Point(0, 0)));
+				dragGhost.LeftOffset = cursorPos.X - listPos.X;
+				dragGhost.TopOffset = cursorPos.Y - listPos.Y;
 			}
 		}
 
@@ -309,12 +309,12 @@ namespace Dorlania.CYTETEC.PrintCreator.Search{
 		/// </summary>
 		private void listBoxCustomGroup_UpdateScroll(object sender, DragEventArgs e) {
 			// マウスがリスト内の上にある時は上スクロールするタイマーを開始します。
-			Point p1 = CursorInfo.GetNowPosition(this);
-			Point p2 = this.PointFromScreen(listBoxCustomGroup.PointToScreen(new Point(0, 0)));
+			Point cursorPos = CursorInfo.GetNowPosition(this);
+			Point listPos = this.PointFromScreen(listBoxCustomGroup.PointToScreen(new Point(0, 0)));
 			// mouseUp is the distance below the list's top edge and mouseDown is negative while
 			// above the bottom edge; within 20 of either edge scrolling starts.
-			double mouseUp = p1.Y - p2.Y;
-			double mouseDown = p1.Y - (p2.Y + listBoxCustomGroup.ActualHeight);
+			double mouseUp = cursorPos.Y - listPos.Y;
+			double mouseDown = cursorPos.Y - (listPos.Y + listBoxCustomGroup.ActualHeight);
 
 			if (mouseUp < autoScrollAreaHeight) {
 				// Only one timer at a time, so moving from the top zone straight to the bottom
