@@ -408,8 +408,8 @@ namespace Dorlania.CYTETEC.PrintCreator.Search
                             if (selectedPackage.ID != null)
                             {
                                 ObservableCollection<string> groupID = target.GroupIDs;
-                                string groups = groupID.FirstOrDefault(id => id == selectedPackage.ID);
-                                if (groups != null)
+                                string matchedGroupID = groupID.FirstOrDefault(id => id == selectedPackage.ID);
+                                if (matchedGroupID != null)
                                 {
                                     return true;
                                 }
@@ -421,8 +421,8 @@ namespace Dorlania.CYTETEC.PrintCreator.Search
                     else
                     {
                         ObservableCollection<string> groupID = target.GroupIDs;
-                        string groups = groupID.FirstOrDefault(id => id == selectedPackage.ID);
-                        if (groups != null)
+                        string matchedGroupID = groupID.FirstOrDefault(id => id == selectedPackage.ID);
+                        if (matchedGroupID != null)
                         {
                             return true;
                         }
