@@ -349,16 +349,16 @@ namespace Dorlania.CYTETEC.PrintCreator.Search
         {
             // The standard and custom book lists share bookCollectionViewSource_Filter. Both are
             // refreshed together so they stay in step with the filter text.
-            System.ComponentModel.ICollectionView v = System.Windows.Data.CollectionViewSource.GetDefaultView(this.itemsControlBook.ItemsSource);
-            if (v != null)
+            System.ComponentModel.ICollectionView bookView = System.Windows.Data.CollectionViewSource.GetDefaultView(this.itemsControlBook.ItemsSource);
+            if (bookView != null)
             {
-                v.Refresh();
+                bookView.Refresh();
             }
 
-            System.ComponentModel.ICollectionView v2 = System.Windows.Data.CollectionViewSource.GetDefaultView(this.customItemsControlBook.ItemsSource);
-            if (v2 != null)
+            System.ComponentModel.ICollectionView customBookView = System.Windows.Data.CollectionViewSource.GetDefaultView(this.customItemsControlBook.ItemsSource);
+            if (customBookView != null)
             {
-                v2.Refresh();
+                customBookView.Refresh();
             }
         }
 
