@@ -11,7 +11,7 @@ namespace Dorlania.CYTETEC.PrintCreator.Search {
 		}
 
 		private string path {
-			get { return System.IO.Path.Combine(GlobalMethod.CYTETECAppPath, "windowsize_info.xml"); }
+			get { return System.IO.Path.Combine(GlobalMethod.CYTETECAppPath, ConstMembers.WindowSizeInfoPath); }
 		}
 
 		private XDocument doc { get; set; }
