@@ -163,8 +163,7 @@ namespace Dorlania.CYTETEC.PrintCreator.Search
                  && ucSearchProblemList.xamDataGrid1.DataSource != null
                  )
             {
-                ICollectionView icollctionView = CollectionViewSource.GetDefaultView(ucSearchProblemList.xamDataGrid1.DataSource);
-                ListCollectionView view = icollctionView as ListCollectionView;
+                ListCollectionView view = CollectionViewSource.GetDefaultView(ucSearchProblemList.xamDataGrid1.DataSource) as ListCollectionView;
                 if (comboBoxSort.SelectedIndex == 0)  // 0:標準(タイトル問題文)
                 {
                     // Index 0 removes custom sorting, so the view falls back to the source order.
