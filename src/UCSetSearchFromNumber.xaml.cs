@@ -93,7 +93,7 @@ namespace Dorlania.CYTETEC.PrintCreator.Search
         {
             // Any box with a validation error stops the search, and so does every box being blank.
             // One filled box is enough to proceed.
-            bool textFlag = false;
+            bool hasInput = false;
             // 数字入力検索の持っている検索条件数分繰り返し
             for (int i = 0; i < this.itemsControlInputBox.Items.Count; i++)
             {
@@ -117,16 +117,16 @@ namespace Dorlania.CYTETEC.PrintCreator.Search
                             return;
                         }
                         // すべて空の場合の判定 ひとつでも値が入っていたら抜ける
-                        if (!textFlag && !string.IsNullOrWhiteSpace(textBox.Text))
+                        if (!hasInput && !string.IsNullOrWhiteSpace(textBox.Text))
                         {
-                            textFlag = true;
+                            hasInput = true;
                         }
                     }
                 }
             }
 
             // すべて空の場合は終了
-            if (!textFlag)
+            if (!hasInput)
             {
                 MessageBoxEx.Show("問題番号が入力されていません。", System.Windows.MessageBoxImage.Asterisk);
                 return;
