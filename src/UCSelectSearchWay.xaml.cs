@@ -182,25 +182,25 @@ namespace Dorlania.CYTETEC.PrintCreator.Search
                         // description and red notices.
                         this.textBlockPaper.Inlines.Clear();
 
-                        var run1 = new Run(this.textBlockPaperText);
-                        run1.Foreground = Brushes.Gray;
-                        this.textBlockPaper.Inlines.Add(run1);
+                        var descriptionRun = new Run(this.textBlockPaperText);
+                        descriptionRun.Foreground = Brushes.Gray;
+                        this.textBlockPaper.Inlines.Add(descriptionRun);
 
                         this.textBlockPaper.Inlines.Add(new LineBreak());
                         this.textBlockPaper.Inlines.Add(new LineBreak());
 
                         // needVersion is formatted with one decimal, e.g. 10 is shown as "10.0".
-                        var run2 = new Run($"Adobe(R) Flash(R) Player {needVersion:F1} 以上がインストールされていない、または、「Adobe(R) Flash(R) Playerを使用しない」設定になっているため、本機能はご利用になれません。");
-                        run2.Foreground = Brushes.Red;
-                        this.textBlockPaper.Inlines.Add(run2);
+                        var warningRun = new Run($"Adobe(R) Flash(R) Player {needVersion:F1} 以上がインストールされていない、または、「Adobe(R) Flash(R) Playerを使用しない」設定になっているため、本機能はご利用になれません。");
+                        warningRun.Foreground = Brushes.Red;
+                        this.textBlockPaper.Inlines.Add(warningRun);
 
                         this.textBlockPaper.Inlines.Add(new LineBreak());
 
-                        var run3 = new Run("※設定については、リボンの[オプション]タブから[各種設定]ボタンをクリックし、[システム設定]タブをご確認ください。");
-                        run3.Foreground = Brushes.Red;
+                        var settingNoteRun = new Run("※設定については、リボンの[オプション]タブから[各種設定]ボタンをクリックし、[システム設定]タブをご確認ください。");
+                        settingNoteRun.Foreground = Brushes.Red;
                         // Sets the note one point smaller than the inherited size.
-                        run3.FontSize -= 1;
-                        this.textBlockPaper.Inlines.Add(run3);
+                        settingNoteRun.FontSize -= 1;
+                        this.textBlockPaper.Inlines.Add(settingNoteRun);
                     }
                 }
             }
