@@ -270,16 +270,16 @@ namespace Dorlania.CYTETEC.PrintCreator.Search
                 xamDataGrid1.AllowDrop = true;
 
                 //見た目を変える
-                AdornerLayer l = AdornerLayer.GetAdornerLayer(this.xamDataGrid1);
+                AdornerLayer adornerLayer = AdornerLayer.GetAdornerLayer(this.xamDataGrid1);
                 dragGridMovePosAdorner = new DragGridMovePosAdorner(this.xamDataGrid1, this.dragDataRecordPresenter);
-                l.Add(dragGridMovePosAdorner);
+                adornerLayer.Add(dragGridMovePosAdorner);
 
                 // DoDragDrop blocks until the drop or cancel, so the adorner removal and AllowDrop
                 // reset below run only after the drag ends.
                 DragDrop.DoDragDrop(this.xamDataGrid1, this.dragDataRecordPresenter, DragDropEffects.Move);
 
                 //見た目を復元さる
-                l.Remove(dragGridMovePosAdorner);
+                adornerLayer.Remove(dragGridMovePosAdorner);
 
                 //ドラッグアンドを不許可に戻す
                 xamDataGrid1.AllowDrop = false;
