@@ -6,7 +6,7 @@ namespace Dorlania.CYTETEC.PrintCreator.Search
     internal class ZenkakuSpaceConverter : IValueConverter
     {
         private const string hankakuSpace = " ";
-        private const string hankakuSpace2 = "  ";
+        private const string doubleHankakuSpace = "  ";
         private const string zenkakuSpace = "　";
 
         public object Convert(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
@@ -22,7 +22,7 @@ namespace Dorlania.CYTETEC.PrintCreator.Search
                     return hankakuSpace;
                 }
 
-                return str.Replace(zenkakuSpace, hankakuSpace2).TrimEnd();
+                return str.Replace(zenkakuSpace, doubleHankakuSpace).TrimEnd();
             }
 
             return str;
