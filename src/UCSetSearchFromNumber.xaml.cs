@@ -110,8 +110,7 @@ namespace Dorlania.CYTETEC.PrintCreator.Search
                     if (textBox != null)
                     {
                         // エラーがあったら処理終了
-                        var hasError = Validation.GetHasError(textBox as DependencyObject);
-                        if (hasError)
+                        if (Validation.GetHasError(textBox))
                         {
                             MessageBoxEx.Show("問題番号の入力に誤りがあります。", System.Windows.MessageBoxImage.Exclamation);
                             return;
