@@ -212,8 +212,7 @@ namespace Dorlania.CYTETEC.PrintCreator.Search
         {
             // Refreshing the default view of the sources list runs CollectionViewSource_Filter
             // again with the current textBoxFilter text.
-            var collectionViewSource = CollectionViewSource.GetDefaultView(this.itemsControlSources.ItemsSource);
-            collectionViewSource.Refresh();
+            CollectionViewSource.GetDefaultView(this.itemsControlSources.ItemsSource).Refresh();
             // ラジオボタンの位置の変更
             this.radioButtonSourcesNoSelect.IsChecked = true;
         }
