@@ -618,8 +618,8 @@ namespace Dorlania.CYTETEC.PrintCreator.Search
             var window = Window.GetWindow(this);
             if (window != null) 
             {
-               var hwndSource = new WindowInteropHelper(Window.GetWindow(this));
-               System.Drawing.Graphics gra = System.Drawing.Graphics.FromHwnd(hwndSource.Handle);
+               var interopHelper = new WindowInteropHelper(Window.GetWindow(this));
+               System.Drawing.Graphics gra = System.Drawing.Graphics.FromHwnd(interopHelper.Handle);
                float dpiX = gra.DpiX;
                float dpiY = gra.DpiY;
                gra.Dispose();
