@@ -284,13 +284,13 @@ namespace Dorlania.CYTETEC.PrintCreator.Search{
 			}
 			// ドロップ先になる項目をリストを走査して上半分の範囲かを判定する
 			for (int i = 0; i < SearchTargetData.CustomGroupCollection.Count; i++) {
-				ListBoxItem test = listBoxCustomGroup.ItemContainerGenerator.ContainerFromIndex(i) as ListBoxItem;
-				if (test == null) continue; // 仮想化されて表示外の項目にはコンテナがない。
+				ListBoxItem listBoxItem = listBoxCustomGroup.ItemContainerGenerator.ContainerFromIndex(i) as ListBoxItem;
+				if (listBoxItem == null) continue; // 仮想化されて表示外の項目にはコンテナがない。
 				// Midpoint of item i in list coordinates. A cursor above it inserts before item i,
 				// and the mark is drawn on that item's top edge.
-				Point location = listBoxCustomGroup.PointFromScreen(test.PointToScreen(new Point(0, test.ActualHeight / 2)));
+				Point location = listBoxCustomGroup.PointFromScreen(listBoxItem.PointToScreen(new Point(0, listBoxItem.ActualHeight / 2)));
 				if (mouse.Y < location.Y) {
-					createInsertionAdorner(listBoxCustomGroup, 0, location.Y - test.ActualHeight / 2, siteWidth);
+					createInsertionAdorner(listBoxCustomGroup, 0, location.Y - listBoxItem.ActualHeight / 2, siteWidth);
 					return;
 				}
 			}
@@ -446,9 +446,9 @@ namespace Dorlania.CYTETEC.PrintCreator.Search{
 			// ドロップ先になる項目をリストを走査して上半分の範囲かを判定して
 			// 適切な前方の項目にドラッグしてきたものを移動する
 			for (int i = 0; i < collection.Count; i++) {
-				ListBoxItem test = listBoxCustomGroup.ItemContainerGenerator.ContainerFromIndex(i) as ListBoxItem;
-				if (test == null) continue; // 仮想化されて表示外の項目にはコンテナがない。
-				Point location = listBoxCustomGroup.PointFromScreen(test.PointToScreen(new Point(0, test.ActualHeight / 2)));
+				ListBoxItem listBoxItem = listBoxCustomGroup.ItemContainerGenerator.ContainerFromIndex(i) as ListBoxItem;
+				if (listBoxItem == null) continue; // 仮想化されて表示外の項目にはコンテナがない。
+				Point location = listBoxCustomGroup.PointFromScreen(listBoxItem.PointToScreen(new Point(0, listBoxItem.ActualHeight / 2)));
 				if (mouse.Y < location.Y) {
 					// Removing the source from above i shifts i down by one. Example: moving 0 to
 					// before item 3 ends at index 2.
